@@ -1,0 +1,28 @@
+using NordaLix.UI.Theme;
+using Xamarin.Forms;
+using NordaLix.Api;
+
+namespace NordaLix.UI
+{
+    /// <summary>
+    /// Renders an item as a TableViewComponent list. The separator setting is passed on unchanged,
+    /// and -1 means use the design default.
+    /// </summary>
+    public class TableListRenderer : ListRenderer
+    {
+        public int ShowSeperators { get; set; } = -1;
+
+        public override View Render(Item item, Parent parent, Page page, Design design, long index)
+        {
+            TableViewComponent tvc = new TableViewComponent(this, design)
+            {
+                Item = item,
+                Page = page,
+                Parent = parent,
+                ShowSeperators = ShowSeperators
+            };
+
+            return tvc.View;
+        }
+    }
+}
