@@ -550,7 +550,7 @@ namespace NordaLix
         public static NavParent Navigator(Api.Item item)
         {
             NavParent parent = new NavParent();
-            NordaLixNavigationPage nav = parent.Navigator;
+            CustomNavigationPage nav = parent.Navigator;
 
             if (item.Icon != null)
             {

@@ -1,5 +1,4 @@
 using NordaLix.Api;
-using NordaLix.Api.Medialist;
 using NordaLix.Utils;
 using NordaLix.Xamarin;
 using Xam.Forms.VideoPlayer;

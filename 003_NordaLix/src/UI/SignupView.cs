@@ -114,7 +114,7 @@ namespace NordaLix.UI
                 PlanButtons[I] = PlanButtons[I] + " (" + item.LocalizedPrice + "/month)";
                 // AutomationId carries the product id so the handler can set Plan from the button
                 // itself.
-                var button = new RadioButton { Text = PlanButtons[I], TextColor=Color.White, AutomationId = products[I], IsChecked = first };
+                var button = new RadioButton { Content = PlanButtons[I], TextColor=Color.White, AutomationId = products[I], IsChecked = first };
                 button.CheckedChanged += (object sender, CheckedChangedEventArgs e) =>
                 {
                   RadioButton rb = (RadioButton)sender;

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using NordaLix.Api;
-using NordaLix.Api.Medialist;
 using NordaLix.Api.Vimeo;
 using NordaLix.Api.YouTube;
 using NordaLix.Utils;

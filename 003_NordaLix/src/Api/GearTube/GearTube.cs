@@ -3,7 +3,6 @@ using NordaLix.Api.YouTube;
 using NordaLix.UI;
 using NordaLix.UI.Theme;
 using NordaLix.Utils;
-using NordaLix.Resources;
 using Xamarin.Forms;
 using System.Reflection;
 using Newtonsoft.Json;

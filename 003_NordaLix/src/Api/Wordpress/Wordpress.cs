@@ -5,14 +5,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NordaLix.UI.Theme;
 using NordaLix.UI;
-using NordaLix.Receipts;
 using NordaLix.Utils;
 using Xamarin.Forms;
 using System.Net.Http;
 using System.Text;
 using System.Net.Http.Headers;
 using NordaLix.Api.Vimeo;
-using NordaLix.Html;
 
 namespace NordaLix.Api.Wordpress
 {

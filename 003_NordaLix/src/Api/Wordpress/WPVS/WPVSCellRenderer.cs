@@ -7,7 +7,7 @@ namespace NordaLix.Api.Wordpress.WPVS
   /// <summary>
   /// Priority 10 applies only to WPVSVideo items. Any other item returns 0.
   /// </summary>
-  public class WPVSCellRenderer : NordaLix.UI.ThumbnailCellRenderer
+  public class WPVSCellRenderer : global::NordaLix.UI.ThumbnailCellRenderer
   {
     public string ParentId;
 

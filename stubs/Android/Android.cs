@@ -1,0 +1,175 @@
+// Stand-in for the Android device API and Xamarin.Forms' Android platform types that NordaLix's
+// AdvancedWebViewRenderer uses. There is no Android device here: the native WebView keeps its
+// state (paused, scroll bars, background, touch handlers) so the renderer's work can be seen.
+using System;
+using System.ComponentModel;
+
+namespace Android.Content
+{
+    public class Context
+    {
+    }
+}
+
+namespace Android.Graphics
+{
+    public struct Color
+    {
+        public Color(int r, int g, int b, int a)
+        {
+            R = (byte)r;
+            G = (byte)g;
+            B = (byte)b;
+            A = (byte)a;
+        }
+
+        public byte R { get; }
+        public byte G { get; }
+        public byte B { get; }
+        public byte A { get; }
+    }
+}
+
+namespace Android.Views
+{
+    public enum MotionEventActions
+    {
+        Down = 0,
+        Up = 1,
+        Move = 2,
+        Cancel = 3
+    }
+
+    public class MotionEvent
+    {
+        public MotionEvent(MotionEventActions action)
+        {
+            Action = action;
+        }
+
+        public MotionEventActions Action { get; }
+    }
+
+    public class View
+    {
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+            public MotionEvent Event { get; }
+        }
+
+        public View(Content.Context context)
+        {
+            Context = context;
+        }
+
+        public Content.Context Context { get; }
+
+        public bool VerticalScrollBarEnabled { get; set; } = true;
+        public bool HorizontalScrollBarEnabled { get; set; } = true;
+        public Graphics.Color BackgroundColor { get; private set; } = new Graphics.Color(255, 255, 255, 255);
+
+        public event EventHandler<TouchEventArgs> Touch;
+
+        public void SetBackgroundColor(Graphics.Color color)
+        {
+            BackgroundColor = color;
+        }
+
+        /// <summary>Delivers a touch as the device does; answers whether a handler consumed it.</summary>
+        public bool DispatchTouchEvent(MotionEvent e)
+        {
+            var args = new TouchEventArgs(false, e);
+            Touch?.Invoke(this, args);
+            return args.Handled;
+        }
+    }
+}
+
+namespace Android.Webkit
+{
+    public class WebView : Views.View
+    {
+        public WebView(Content.Context context) : base(context)
+        {
+        }
+
+        public bool IsPaused { get; private set; }
+
+        public void OnPause()
+        {
+            IsPaused = true;
+            Console.WriteLine("android webview: paused");
+        }
+
+        public void OnResume()
+        {
+            IsPaused = false;
+            Console.WriteLine("android webview: resumed");
+        }
+    }
+}
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : global::Xamarin.Forms.Element
+    {
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        {
+            OldElement = oldElement;
+            NewElement = newElement;
+        }
+
+        public TElement OldElement { get; }
+        public TElement NewElement { get; }
+    }
+
+    /// <summary>Forms' Android renderer of a WebView: creates the native view and follows the element.</summary>
+    public class WebViewRenderer
+    {
+        public WebViewRenderer(global::Android.Content.Context context)
+        {
+            Context = context;
+        }
+
+        public global::Android.Content.Context Context { get; }
+        public global::Android.Webkit.WebView Control { get; private set; }
+        public global::Xamarin.Forms.WebView Element { get; private set; }
+
+        /// <summary>As the platform does: hands the renderer its element, creating the native view
+        /// first, and forwards the element's property changes.</summary>
+        public void SetElement(global::Xamarin.Forms.VisualElement element)
+        {
+            var old = Element;
+            if (old != null)
+            {
+                old.PropertyChanged -= OnElementPropertyChanged;
+            }
+            Element = (global::Xamarin.Forms.WebView)element;
+            if (Control == null && Element != null)
+            {
+                Control = new global::Android.Webkit.WebView(Context);
+            }
+            OnElementChanged(new ElementChangedEventArgs<global::Xamarin.Forms.WebView>(old, Element));
+            if (Element != null)
+            {
+                Element.PropertyChanged += OnElementPropertyChanged;
+                OnElementPropertyChanged(Element, new PropertyChangedEventArgs(null));
+            }
+        }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<global::Xamarin.Forms.WebView> e)
+        {
+        }
+
+        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+        }
+    }
+}

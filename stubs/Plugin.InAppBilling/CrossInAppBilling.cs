@@ -1,0 +1,92 @@
+// Stand-in for the app store's in-app billing plugin (Plugin.InAppBilling). No store can be had
+// here, so it answers unpaid: it connects, owns no purchase and completes none. Only a test's own
+// call to SetPurchases may give it one.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Plugin.InAppBilling.Abstractions;
+
+namespace Plugin.InAppBilling.Abstractions
+{
+    public enum ItemType
+    {
+        InAppPurchase,
+        Subscription
+    }
+
+    public class InAppBillingPurchase
+    {
+        public string Id { get; set; }
+        public string PurchaseToken { get; set; }
+        public string ProductId { get; set; }
+    }
+
+    public class InAppBillingPurchaseException : Exception
+    {
+        public InAppBillingPurchaseException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace Plugin.InAppBilling
+{
+    public class InAppBillingProduct
+    {
+        public string ProductId { get; set; }
+        public string Name { get; set; }
+        public string LocalizedPrice { get; set; }
+    }
+
+    public class InAppBillingImplementation
+    {
+        private readonly List<InAppBillingPurchase> purchases = new List<InAppBillingPurchase>();
+        private readonly Dictionary<string, string> prices = new Dictionary<string, string>();
+
+        public Task<bool> ConnectAsync()
+        {
+            return Task.FromResult(true);
+        }
+
+        public Task DisconnectAsync()
+        {
+            return Task.CompletedTask;
+        }
+
+        public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType)
+        {
+            return Task.FromResult<IEnumerable<InAppBillingPurchase>>(purchases.ToList());
+        }
+
+        public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds)
+        {
+            return Task.FromResult<IEnumerable<InAppBillingProduct>>(productIds.Where(prices.ContainsKey)
+                .Select(id => new InAppBillingProduct { ProductId = id, Name = id, LocalizedPrice = prices[id] }).ToList());
+        }
+
+        /// <summary>No payment can be made here, so every purchase is refused as the store refuses one.</summary>
+        public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string payload)
+        {
+            throw new InAppBillingPurchaseException("The store could not complete the purchase of " + productId + ".");
+        }
+
+        /// <summary>For tests only: the products the store lists, with their prices.</summary>
+        public void SetProduct(string productId, string price)
+        {
+            prices[productId] = price;
+        }
+
+        /// <summary>For tests only: a purchase the store then reports as owned.</summary>
+        public void SetPurchases(params InAppBillingPurchase[] owned)
+        {
+            purchases.Clear();
+            purchases.AddRange(owned);
+        }
+    }
+
+    public static class CrossInAppBilling
+    {
+        public static InAppBillingImplementation Current { get; } = new InAppBillingImplementation();
+    }
+}
