@@ -92,6 +92,41 @@ namespace Android.Views
     }
 }
 
+namespace Android.App
+{
+    /// <summary>The app's activity; the status bar follows its window's full-screen flag.</summary>
+    public class Activity : Content.Context
+    {
+        public Views.Window Window { get; } = new Views.Window();
+    }
+}
+
+namespace Android.Views
+{
+    [Flags]
+    public enum WindowManagerFlags
+    {
+        Fullscreen = 0x400
+    }
+
+    public class Window
+    {
+        public WindowManagerFlags Flags { get; private set; }
+
+        public void AddFlags(WindowManagerFlags flags)
+        {
+            Flags |= flags;
+            Console.WriteLine("android window: flags " + Flags);
+        }
+
+        public void ClearFlags(WindowManagerFlags flags)
+        {
+            Flags &= ~flags;
+            Console.WriteLine("android window: flags " + Flags);
+        }
+    }
+}
+
 namespace Android.Webkit
 {
     public class WebView : Views.View

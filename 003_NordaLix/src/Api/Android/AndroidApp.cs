@@ -57,7 +57,7 @@ namespace NordaLix.Api.Android
       if (!DataLoaded)
       {
         // Id is put into the query without escaping.
-        string url = $"{global::NordaLix.Api.Android.Android.Url}&app={Id}";
+        string url = $"{(global::NordaLix.Api.Android.Android.Url)}&app={Id}";
 
         HttpClient client = new HttpClient();
         var json = await client.GetStringAsync(url);

@@ -42,7 +42,7 @@ namespace NordaLix.Api.Android
     {
       if (!DataLoaded)
       {
-        string url = $"{global::NordaLix.Api.Android.Android.Url}&publisher={System.Uri.EscapeDataString(Id)}{(StringUtils.Blank(ParentApp) ? "" : "&parent=" + ParentApp)}";
+        string url = $"{(global::NordaLix.Api.Android.Android.Url)}&publisher={System.Uri.EscapeDataString(Id)}{(StringUtils.Blank(ParentApp) ? "" : "&parent=" + ParentApp)}";
 
         HttpClient client = new HttpClient();
         // Network and HTTP errors propagate to the caller, and each load creates a new HttpClient.
