@@ -314,9 +314,8 @@ namespace Pritario {
                     int nextStart = content.IndexOf(START, end);
                     if(nextStart >= 0) startIndex = nextStart;
                     else {
-                        // With no later heading, the body runs to Length - 1, so the last
-                        // character of the content is dropped from the final section.
-                        nextStart = content.Length - 1;
+                        // With no later heading, the body runs to the end of the content.
+                        nextStart = content.Length;
                         quit = true;
                     }
                     string heading = content.Substring(start + START.Length, end - (start + START.Length)).Trim();

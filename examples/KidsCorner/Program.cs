@@ -3,6 +3,7 @@ using System.IO;
 using KidsCorner;
 using NordaLix.Api.iTunes;
 using Platform;
+using Pritario;
 
 /// <summary>
 /// The host's part of KidsCorner: starts the phone stand-in, points the app's web addresses at the
@@ -19,6 +20,8 @@ public static class Program
 
         Phone.Init(platform, "Phone", properties);
         App.WEBSITE = server;
+        App.WORDPRESSKEY = "kidscorner-demo-key";
+        PritarioPublisher.ITUNES = "1555000111";
         NordaLix.Api.Android.Android.Url = server + "/api/?_method=getAndroidApps";
         iTunes.ITUNES_URL = server + "/itunes";
 

@@ -93,7 +93,7 @@ namespace Platform
                     Execute("quit");
                     return;
                 }
-                output.Write(Execute(line));
+                output.Write("> " + line + "\n" + Execute(line));
             }
         }
 

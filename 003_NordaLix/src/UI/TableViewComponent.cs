@@ -137,6 +137,7 @@ namespace NordaLix.UI
                 };
 
                 table.InfiniteScroll += InfiniteScroll;
+                table.MainView.BindingContext = new TableRefreshNotifier { Component = this };
 
                 wrapper.Children.Add(table.MainView);
 
@@ -227,6 +228,19 @@ namespace NordaLix.UI
                     Console.WriteLine(ex.Message);
                     Console.WriteLine(ex.StackTrace);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The pull-to-refresh binding source of the table: a pull reloads the list.
+        /// </summary>
+        public class TableRefreshNotifier : RefreshNotifier
+        {
+            public TableViewComponent Component { get; set; }
+
+            public override async Task<bool> HandleRefresh()
+            {
+                return await Component.Refresh();
             }
         }
 

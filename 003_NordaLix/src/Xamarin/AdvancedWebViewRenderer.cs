@@ -4,6 +4,8 @@ using Android.Webkit;
 using XFAndroidFullScreen.Droid.Renderers;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: global::Xamarin.Forms.ExportRenderer(typeof(NordaLix.Xamarin.AdvancedWebView), typeof(NordaLix.Xamarin.AdvancedWebViewRenderer))]
+
 namespace NordaLix.Xamarin
 {
 

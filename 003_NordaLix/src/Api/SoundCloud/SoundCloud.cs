@@ -100,8 +100,8 @@ namespace NordaLix.Api.SoundCloud
             // missing, this throws NullReferenceException.
             Title = channel.SelectSingleNode("title").InnerText;
             Image = channel.SelectSingleNode("image/url").InnerText;
-            Body = channel.SelectSingleNode("link").InnerText;
-            Link = channel.SelectSingleNode("description").InnerText;
+            Body = channel.SelectSingleNode("description").InnerText;
+            Link = channel.SelectSingleNode("link").InnerText;
             XmlNodeList items = channel.SelectNodes("item");
             foreach (XmlNode item in items)
             {

@@ -289,6 +289,7 @@ namespace NordaLix.Api.Wordpress
             Excerpt = GetRendered(data, Wordpress.EXCERPT);
             Body = GetRendered(data, Wordpress.CONTENT);
             Link = JsonUtils.GetString(data, Wordpress.LINK);
+            Created = data.Value<DateTime?>(Wordpress.DATE) ?? default(DateTime);
             // Suffix carries the post type.
             Suffix = JsonUtils.GetString(data, Wordpress.TYPE);
             SetParent(data);

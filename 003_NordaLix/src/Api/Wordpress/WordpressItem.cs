@@ -31,11 +31,10 @@ namespace NordaLix.Api.Wordpress
             return check;
           }
         }
-        // The loop returns on its first pass, so this yields the value of the first key of data
-        // itself, not of images.
-        foreach (var o in data)
+        // None of the listed sizes is present, so the first image of any other size is used.
+        foreach (var o in images)
         {
-          return JsonUtils.GetString(data, o.Key);
+          return JsonUtils.GetString(images, o.Key);
         }
       }
       return "";

@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Server;
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs an example program (examples/NAME) as a person does: on the phone stand-in against the
+    /// server stand-in, typing commands. One server serves the whole test run.
+    /// </summary>
+    public static class Host
+    {
+        public static readonly StubServer Server = StubServer.Start();
+
+        static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", ".."));
+        static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+
+        /// <summary>Answers the first screen, then the output of each command in turn.</summary>
+        public static string[] Run(string example, string platform, params string[] commands)
+        {
+            return RunWith(example, platform, Path.GetTempFileName(), commands);
+        }
+
+        public static string[] RunWith(string example, string platform, string properties, params string[] commands)
+        {
+            string dll = Path.Combine(Root, "examples", example, "bin", Configuration, "net10.0", example switch
+            {
+                "KidsCorner" => "KidsCornerHost",
+                "GearTube" => "GearTubeExample",
+                _ => "PritarioExample"
+            } + ".dll");
+            var start = new ProcessStartInfo("dotnet", new[] { "exec", dll, platform, Server.Url, properties })
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            using var process = Process.Start(start);
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginErrorReadLine();
+            foreach (string command in commands)
+            {
+                process.StandardInput.WriteLine(command);
+            }
+            process.StandardInput.WriteLine("quit");
+            string output = process.StandardOutput.ReadToEnd();
+            if (!process.WaitForExit(120000))
+            {
+                process.Kill(true);
+            }
+            var parts = ("\n" + output).Split("\n> ");
+            return parts.Select((p, i) => i == 0 ? p : p.Substring(p.IndexOf('\n') + 1)).ToArray();
+        }
+    }
+}
