@@ -17,6 +17,16 @@ namespace Tests
         static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", ".."));
         static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
 
+        /// <summary>
+        /// For in-process tests (all in the "Phone" collection, which runs them one at a time): the
+        /// phone stand-in on the given platform with a new Application as Application.Current.
+        /// </summary>
+        public static Xamarin.Forms.Application Phone(string platform)
+        {
+            Platform.Phone.Init(platform);
+            return new Xamarin.Forms.Application();
+        }
+
         /// <summary>Answers the first screen, then the output of each command in turn.</summary>
         public static string[] Run(string example, string platform, params string[] commands)
         {

@@ -1,22 +1,174 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using NordaLix.Api.Wordpress;
+using NordaLix.UI;
+using NordaLix.Xamarin;
+using Platform;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
 {
     public class KidsCornerTests
     {
+        const string Tabs = "tabs: [TV Shows]* [Movies] [New] [Search] [Parents]";
+
+        static int Cells(string screen) => screen.Split('\n').Count(l => l.Trim() == "cell:");
+
+        static string[] LoggedIn(string platform, params string[] commands) =>
+            Host.Run("KidsCorner", platform, new[] { "type Email parent@example.com", "type Password lantern-42", "tap Login" }.Concat(commands).ToArray()).Skip(3).ToArray();
+
         [Fact]
         public void StartsOnTheLoginPageOnAndroidAndOnTheTabsOniOS()
         {
             string android = Host.Run("KidsCorner", "Android")[0];
+            Assert.Contains("KidsCorner.Images.kidzcorner_logo.png", android);
             Assert.Contains("entry Email:", android);
+            Assert.Contains("entry Password:", android);
             Assert.Contains("button: [Login]", android);
             Assert.Contains("[Signup →]", android);
             Assert.Contains("[Terms of Service]", android);
             Assert.Contains("[Privacy Policy]", android);
-            Assert.Contains("KidsCorner.Images.kidzcorner_logo.png", android);
 
-            string ios = Host.Run("KidsCorner", "iOS")[0];
-            Assert.Contains("tabs: [TV Shows]* [Movies] [New] [Search] [Parents]", ios);
+            Assert.Contains(Tabs, Host.Run("KidsCorner", "iOS")[0]);
+        }
+
+        [Fact]
+        public void SignsUpAfterCheckingTheEmailThePasswordAndExistingAccounts()
+        {
+            var screens = Host.Run("KidsCorner", "Android", "tap Signup", "type Email not-an-email", "tap Sign Up",
+                "type Email new.kid@example.com", "type Password short", "tap Sign Up",
+                "type Email parent@example.com", "type Password longenough1", "tap Sign Up",
+                "type Email new.kid@example.com", "tap Sign Up");
+            Assert.Contains("== Sign Up ==", screens[1]);
+            Assert.Contains("Please enter a valid email address.", screens[3]);
+            Assert.Contains("Please enter a password of at least 8 characters.", screens[6]);
+            Assert.Contains("Email already exists.", screens[9]);
+            Assert.Contains(Tabs, screens[11]);
+        }
+
+        [Fact]
+        public void LogsInWithTheSiteAndRemembersTheSessionAfterARestart()
+        {
+            string properties = Path.GetTempFileName();
+            var screens = Host.RunWith("KidsCorner", "Android", properties, "tap Login", "type Email parent@example.com", "tap Login",
+                "type Password wrong", "tap Login", "type Password lantern-42", "tap Login");
+            Assert.Contains("Please enter email.", screens[1]);
+            Assert.Contains("Please enter password.", screens[3]);
+            Assert.Contains("label: The password you entered for parent@example.com is incorrect.", screens[5]);
+            Assert.Contains(Tabs, screens[7]);
+
+            Assert.Contains(Tabs, Host.RunWith("KidsCorner", "Android", properties)[0]);
+        }
+
+        [Fact]
+        public void LogsOutFromParentsToAnEmptyLoginPage()
+        {
+            var screens = LoggedIn("Android", "tap Parents", "tap Logout");
+            Assert.Contains("button: [Logout]", screens[1]);
+            Assert.Contains("button: [Login]", screens[2]);
+            Assert.Contains("entry Email: \n", screens[2]);
+            Assert.DoesNotContain("tabs:", screens[2]);
+        }
+
+        [Fact]
+        public void TVShowsListsTheGenreTreeWithoutEmptyGenres()
+        {
+            var screens = LoggedIn("iOS", "tap Cartoons", "tap Classic Cartoons");
+            Assert.Contains("label: Cartoons", screens[0]);
+            Assert.Contains("label: Nature and Science", screens[0]);
+            Assert.DoesNotContain("Puppet Shows", screens[0]);
+            Assert.Contains("label: Animal Cartoons", screens[1]);
+            Assert.Contains("label: Classic Cartoons", screens[1]);
+            Assert.Contains("label: Sketchy the Squirrel: Acorn Trouble", screens[2]);
+        }
+
+        [Fact]
+        public void MoviesAndNewPageOnScrollAndReloadOnRefresh()
+        {
+            var screens = Host.Run("KidsCorner", "iOS", "tap Movies", "scroll", "scroll", "refresh", "tap New");
+            Assert.Contains("label: A gentle film about great pancake race.", screens[1]);
+            Assert.Equal(20, Cells(screens[1]));
+            Assert.Equal(21, Cells(screens[2]));
+            Assert.Equal(21, Cells(screens[3]));
+            Assert.Equal(20, Cells(screens[4]));
+            Assert.Contains("label: The Lighthouse Pup\n      label: Movies", screens[5]);
+            Assert.Contains("label: Animal Cartoons", screens[5]);
+        }
+
+        [Fact]
+        public void SearchListsMatchingVideosAndKeepsTheListWhenNothingMatches()
+        {
+            var screens = Host.Run("KidsCorner", "iOS", "tap Search", "search pancake", "search zzzz");
+            Assert.Equal(0, Cells(screens[1]));
+            Assert.Contains("label: The Great Pancake Race", screens[2]);
+            Assert.Equal(1, Cells(screens[2]));
+            Assert.Equal(1, Cells(screens[3]));
+        }
+
+        [Fact]
+        public void OpensAVideoWithItsEmbedTitleAndBody()
+        {
+            var android = LoggedIn("Android", "tap Movies", "tap The Great Pancake Race");
+            Assert.Contains("== The Great Pancake Race ==", android[2]);
+            Assert.Matches(@"web: html \(\d+ chars\)", android[2]);
+            Assert.Contains("is an invented movie for the stand-in KidsCorner site.", android[2]);
+
+            var ios = Host.Run("KidsCorner", "iOS", "tap Movies", "tap The Great Pancake Race");
+            Assert.Contains("web: https://www.youtube.com/embed/", ios[2]);
+        }
+
+        [Fact]
+        public void ParentsOpensItsLinksAndThePublishersStoreLinks()
+        {
+            var android = LoggedIn("Android", "tap Parents", "tap Terms", "tap Privacy", "tap Donate", "tap Family Corner");
+            Assert.Contains("open " + Host.Server.Url + "/pages/terms-of-service/", android[2]);
+            Assert.Contains("open " + Host.Server.Url + "/pages/privacy-policy/", android[3]);
+            Assert.Contains("open https://www.pritario.example/donate#utm_source=KidsCorner", android[4]);
+            Assert.Contains("open https://play.google.com/store/apps/details?id=com.pritario.familycorner", android[5]);
+
+            var ios = Host.Run("KidsCorner", "iOS", "tap Parents", "tap Family Corner");
+            Assert.DoesNotContain("[Logout]", ios[1]);
+            Assert.Contains("open https://apps.apple.com/us/app/family-corner/id1555000202", ios[2]);
+        }
+    }
+
+    [Collection("Phone")]
+    public class KidsCornerInProcessTests
+    {
+        [Fact]
+        public void PauseAndResumeReachTheAndroidWebViewOfTheShownVideo()
+        {
+            var app = Host.Phone("Android");
+            app.MainPage = new ContentPage { Content = SimpleHeaderRenderer.GetEmbed("<iframe src=\"https://example.com/v\"></iframe>", NordaLix.NordaLix.Design) };
+            new Screen(app);
+            var native = NordaLix.NordaLix.CurrentWebView.Renderer.GetWebView();
+
+            NordaLix.NordaLix.PauseMedia();
+            Assert.True(native.IsPaused);
+            NordaLix.NordaLix.ResumeMedia();
+            Assert.False(native.IsPaused);
+        }
+
+        [Fact]
+        public async Task SignInAnswersFollowTheSite()
+        {
+            Host.Phone("Android");
+            var auth = new WordpressAuth(new Wordpress(Host.Server.Url, "kidscorner-demo-key"));
+            Assert.True(await auth.UserExists("parent@example.com"));
+            Assert.False(await auth.UserExists("nobody@example.com"));
+            await Assert.ThrowsAnyAsync<System.Exception>(() => auth.Login("parent@example.com", "wrong"));
+            Assert.Null(await auth.IsLoggedIn());
+
+            var user = await auth.Login("parent@example.com", "lantern-42");
+            Assert.Equal("Pat Parent", user.Title);
+            Assert.Equal(user.Token, (await auth.Authenticate() as WordpressUser).Token);
+
+            await WordpressAuth.SaveLogin("{\"id\":11,\"user_login\":\"parent@example.com\",\"cookie\":\"forged\"}");
+            Assert.Null(await auth.Authenticate());
+            Assert.Null(await auth.IsLoggedIn());
         }
     }
 }
