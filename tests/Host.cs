@@ -3,9 +3,16 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Server;
+using Xunit;
 
 namespace Tests
 {
+    /// <summary>In-process tests share the process-wide phone, so they run alone, one at a time.</summary>
+    [CollectionDefinition("Phone", DisableParallelization = true)]
+    public class PhoneCollection
+    {
+    }
+
     /// <summary>
     /// Runs an example program (examples/NAME) as a person does: on the phone stand-in against the
     /// server stand-in, typing commands. One server serves the whole test run.
@@ -30,10 +37,14 @@ namespace Tests
         /// <summary>Answers the first screen, then the output of each command in turn.</summary>
         public static string[] Run(string example, string platform, params string[] commands)
         {
-            return RunWith(example, platform, Path.GetTempFileName(), commands);
+            return RunWith(example, new[] { platform, Path.GetTempFileName() }, commands);
         }
 
-        public static string[] RunWith(string example, string platform, string properties, params string[] commands)
+        /// <summary>
+        /// The example's arguments: the platform, then its own after the server's URL (the properties
+        /// file, an option).
+        /// </summary>
+        public static string[] RunWith(string example, string[] arguments, params string[] commands)
         {
             string dll = Path.Combine(Root, "examples", example, "bin", Configuration, "net10.0", example switch
             {
@@ -41,7 +52,7 @@ namespace Tests
                 "GearTube" => "GearTubeExample",
                 _ => "PritarioExample"
             } + ".dll");
-            var start = new ProcessStartInfo("dotnet", new[] { "exec", dll, platform, Server.Url, properties })
+            var start = new ProcessStartInfo("dotnet", new[] { "exec", dll, arguments[0], Server.Url }.Concat(arguments.Skip(1)))
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,

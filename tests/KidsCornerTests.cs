@@ -53,14 +53,14 @@ namespace Tests
         public void LogsInWithTheSiteAndRemembersTheSessionAfterARestart()
         {
             string properties = Path.GetTempFileName();
-            var screens = Host.RunWith("KidsCorner", "Android", properties, "tap Login", "type Email parent@example.com", "tap Login",
+            var screens = Host.RunWith("KidsCorner", new[] { "Android", properties }, "tap Login", "type Email parent@example.com", "tap Login",
                 "type Password wrong", "tap Login", "type Password lantern-42", "tap Login");
             Assert.Contains("Please enter email.", screens[1]);
             Assert.Contains("Please enter password.", screens[3]);
             Assert.Contains("label: The password you entered for parent@example.com is incorrect.", screens[5]);
             Assert.Contains(Tabs, screens[7]);
 
-            Assert.Contains(Tabs, Host.RunWith("KidsCorner", "Android", properties)[0]);
+            Assert.Contains(Tabs, Host.RunWith("KidsCorner", new[] { "Android", properties })[0]);
         }
 
         [Fact]
@@ -76,7 +76,7 @@ namespace Tests
         [Fact]
         public void TVShowsListsTheGenreTreeWithoutEmptyGenres()
         {
-            var screens = LoggedIn("iOS", "tap Cartoons", "tap Classic Cartoons");
+            var screens = Host.Run("KidsCorner", "iOS", "tap Cartoons", "tap Classic Cartoons");
             Assert.Contains("label: Cartoons", screens[0]);
             Assert.Contains("label: Nature and Science", screens[0]);
             Assert.DoesNotContain("Puppet Shows", screens[0]);

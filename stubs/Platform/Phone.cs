@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -25,6 +26,14 @@ namespace Platform
         static readonly StringBuilder log = new StringBuilder();
 
         public static string Platform { get; private set; }
+
+        /// <summary>HTTP requests under way, which the Screen waits for as the phone's user does.</summary>
+        internal static int Requests;
+
+        static Phone()
+        {
+            DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+        }
 
         internal static Size ScreenSize => Device.Idiom == TargetIdiom.Tablet ? new Size(800, 1280) : new Size(360, 640);
 
@@ -54,6 +63,27 @@ namespace Platform
                 return s;
             }
         }
+    }
+
+    /// <summary>Counts the HTTP requests under way from the HTTP handler's diagnostic events.</summary>
+    class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    {
+        public void OnNext(DiagnosticListener listener)
+        {
+            if (listener.Name == "HttpHandlerDiagnosticListener")
+                listener.Subscribe(this);
+        }
+
+        public void OnNext(KeyValuePair<string, object> e)
+        {
+            if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                Interlocked.Increment(ref Phone.Requests);
+            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                Interlocked.Decrement(ref Phone.Requests);
+        }
+
+        public void OnCompleted() { }
+        public void OnError(Exception error) { }
     }
 
     /// <summary>The UI thread: work posted here runs when the Screen pumps; async void work is counted.</summary>

@@ -93,7 +93,8 @@ namespace Platform
                     Execute("quit");
                     return;
                 }
-                output.Write("> " + line + "\n" + Execute(line));
+                output.Write("> " + line + "\n");
+                output.Write(Execute(line));
             }
         }
 
@@ -113,7 +114,7 @@ namespace Platform
             }
         }
 
-        /// <summary>Pumps the main thread until nothing is posted or running for 300 ms, at most 10 s.</summary>
+        /// <summary>Pumps the main thread until nothing is posted, running or loading for 300 ms, at most 10 s.</summary>
         void Settle()
         {
             var all = Stopwatch.StartNew();
@@ -125,7 +126,7 @@ namespace Platform
                 catch (Exception e) { Phone.Print("error: " + e.Message); worked = true; }
                 if (worked)
                     quiet.Restart();
-                else if (Phone.Main.Busy <= 0 && quiet.ElapsedMilliseconds >= 300)
+                else if (Phone.Main.Busy <= 0 && Phone.Requests <= 0 && quiet.ElapsedMilliseconds >= 300)
                     break;
             }
         }

@@ -83,12 +83,13 @@ namespace NordaLix.Api.YouTube
         }
 
         /// <summary>
-        /// Title, body, icon, image and date from a video's, playlist's or channel's snippet.
+        /// Title, body (the excerpt too), icon, image and date from a video's, playlist's or channel's snippet.
         /// </summary>
         public static void SetSnippet(Item item, JObject snippet)
         {
             item.Title = JsonUtils.GetString(snippet, "title");
             item.Body = JsonUtils.GetString(snippet, "description");
+            item.Excerpt = item.Body;
             item.Icon = GetThumbnail(snippet, "medium");
             item.Image = GetThumbnail(snippet, "high");
             item.Created = (DateTime?)snippet["publishedAt"] ?? default(DateTime);
