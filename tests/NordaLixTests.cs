@@ -180,7 +180,7 @@ namespace Tests
 
             var ios = GearTube.RunWith("store", "iOS", "tap Signup", "type Email new.rider@example.com", "type Password secret123", "tap Subscribe",
                 "tap Skip registration", "tap Close");
-            Assert.Contains("< == Sign Up ==\ntoolbar: [Close]\n  entry Email: \n  entry Password: \n  button: [Subscribe]\n  label: [Skip registration]\n", ios[1]);
+            Assert.Contains("< == Sign Up ==\ntoolbar: [Close]\n  radio: [Monthly ($1.99/month)] (checked)\n  entry Email: \n  entry Password: \n  button: [Subscribe]\n  label: [Skip registration]\n", ios[1]);
             string refused = "label: The store could not complete the purchase of geartube.monthly.\n";
             Assert.Contains("button: [Subscribe]\n  label: [Skip registration]\n  " + refused, ios[4]);
             Assert.Contains(refused, ios[5]);

@@ -263,6 +263,10 @@ namespace Platform
                     look.Line(indent, "button: [" + button.Text + "]");
                     look.Targets.Add((button.Text, button.SendClicked));
                     break;
+                case RadioButton radio:
+                    look.Line(indent, $"radio: [{radio.Content}]{(radio.IsChecked ? " (checked)" : "")}");
+                    look.Targets.Add((radio.Content?.ToString(), () => radio.IsChecked = true));
+                    break;
                 case SearchBar search:
                     look.Line(indent, $"search {search.Placeholder}: {search.Text}");
                     break;

@@ -71,7 +71,7 @@ namespace Plugin.InAppBilling
             throw new InAppBillingPurchaseException("The store could not complete the purchase of " + productId + ".");
         }
 
-        /// <summary>For tests only: the products the store lists, with their prices.</summary>
+        /// <summary>The products the store lists, with their prices, as the store's console sets them.</summary>
         public void SetProduct(string productId, string price)
         {
             prices[productId] = price;
