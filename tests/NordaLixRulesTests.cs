@@ -226,6 +226,18 @@ namespace Tests
         }
 
         [Fact]
+        public async Task CategoriesListTheirDirectChildrenFromTheSiteAndOpenOnlyTheirOwnPosts()
+        {
+            new Application();
+            var top = new WordpressCategories(new Wordpress(Host.Server.Url), "0");
+            await top.LoadData();
+            Assert.Equal(new[] { "Articles", "Movies", "Netflix", "Top 10", "TV Movies", "TV Shows" }, top.Children.Select(c => c.Title));
+            var articles = top.Children[0];
+            await articles.LoadData();
+            Assert.Equal("How We Review Movies", Assert.Single(articles.Children).Title);
+        }
+
+        [Fact]
         public void AdvancedWebViewKeepsToItsUrlOrDomainAndAnyModeGoesAnywhere()
         {
             bool Cancelled(int mode, string url)

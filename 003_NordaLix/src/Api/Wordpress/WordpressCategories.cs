@@ -66,6 +66,8 @@ namespace NordaLix.Api.Wordpress
         public void Init()
         {
             Suffix = Wordpress.CATEGORIES;
+            PostType = Wordpress.CATEGORIES;
+            Query[Wordpress.PARENT] = Id;
             SameChildren = true;
         }
 
@@ -136,7 +138,7 @@ namespace NordaLix.Api.Wordpress
 
         public virtual WordpressItemList GetDifferent(string id)
         {
-            return new WordpressPosts(Site, id);
+            return new WordpressPosts(Site, id) { Query = new Dictionary<string, object>() { { Wordpress.CATEGORIES, id } } };
         }
 
         /// <summary>
