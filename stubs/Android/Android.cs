@@ -81,14 +81,6 @@ namespace Android.Views
         {
             BackgroundColor = color;
         }
-
-        /// <summary>Delivers a touch as the device does; answers whether a handler consumed it.</summary>
-        public bool DispatchTouchEvent(MotionEvent e)
-        {
-            var args = new TouchEventArgs(false, e);
-            Touch?.Invoke(this, args);
-            return args.Handled;
-        }
     }
 }
 

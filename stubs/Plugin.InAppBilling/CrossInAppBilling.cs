@@ -1,6 +1,5 @@
 // Stand-in for the app store's in-app billing plugin (Plugin.InAppBilling). No store can be had
-// here, so it answers unpaid: it connects, owns no purchase and completes none. Only a test's own
-// call to SetPurchases may give it one.
+// here, so it answers unpaid: it connects, owns no purchase and completes none.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,7 +40,6 @@ namespace Plugin.InAppBilling
 
     public class InAppBillingImplementation
     {
-        private readonly List<InAppBillingPurchase> purchases = new List<InAppBillingPurchase>();
         private readonly Dictionary<string, string> prices = new Dictionary<string, string>();
 
         public Task<bool> ConnectAsync()
@@ -56,7 +54,7 @@ namespace Plugin.InAppBilling
 
         public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType)
         {
-            return Task.FromResult<IEnumerable<InAppBillingPurchase>>(purchases.ToList());
+            return Task.FromResult<IEnumerable<InAppBillingPurchase>>(new List<InAppBillingPurchase>());
         }
 
         public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds)
@@ -75,13 +73,6 @@ namespace Plugin.InAppBilling
         public void SetProduct(string productId, string price)
         {
             prices[productId] = price;
-        }
-
-        /// <summary>For tests only: a purchase the store then reports as owned.</summary>
-        public void SetPurchases(params InAppBillingPurchase[] owned)
-        {
-            purchases.Clear();
-            purchases.AddRange(owned);
         }
     }
 

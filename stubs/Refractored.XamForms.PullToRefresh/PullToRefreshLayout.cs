@@ -25,14 +25,5 @@ namespace Refractored.XamForms.PullToRefresh
             get { return (ICommand)GetValue(RefreshCommandProperty); }
             set { SetValue(RefreshCommandProperty, value); }
         }
-
-        /// <summary>What the pull gesture does: runs the command unless a refresh is under way.</summary>
-        public void Pull()
-        {
-            if (!IsRefreshing && RefreshCommand != null && RefreshCommand.CanExecute(null))
-            {
-                RefreshCommand.Execute(null);
-            }
-        }
     }
 }

@@ -83,8 +83,6 @@ namespace VimeoDotNet
 
         /// <summary>The API path of the user: "/me" or "/users/{id}".</summary>
         public string Path => Id == null ? "/me" : "/users/" + Id;
-
-        public override string ToString() => Id == null ? "me" : Id.ToString();
     }
 }
 
@@ -92,9 +90,6 @@ namespace VimeoDotNet.Models
 {
     public class Paginated<T>
     {
-        [JsonProperty("total")] public int Total { get; set; }
-        [JsonProperty("page")] public int Page { get; set; }
-        [JsonProperty("per_page")] public int PerPage { get; set; }
         [JsonProperty("paging")] public Paging Paging { get; set; }
         [JsonProperty("data")] public List<T> Data { get; set; }
     }
@@ -102,9 +97,6 @@ namespace VimeoDotNet.Models
     public class Paging
     {
         [JsonProperty("next")] public string Next { get; set; }
-        [JsonProperty("previous")] public string Previous { get; set; }
-        [JsonProperty("first")] public string First { get; set; }
-        [JsonProperty("last")] public string Last { get; set; }
     }
 
     /// <summary>Base of the models that carry a "uri" such as "/albums/123"; its last part is the id.</summary>
@@ -148,7 +140,6 @@ namespace VimeoDotNet.Models
 
     public class File
     {
-        [JsonProperty("quality")] public string Quality { get; set; }
         [JsonProperty("link")] public string Link { get; set; }
     }
 

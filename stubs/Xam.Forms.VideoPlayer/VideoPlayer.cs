@@ -1,5 +1,5 @@
 // Stand-in for the native video player view (Xam.Forms.VideoPlayer). There is no video hardware
-// here: the view keeps its source and playing state, and the platform stand-in prints the source.
+// here: the view keeps its source, and the platform stand-in prints it.
 using System;
 using Xamarin.Forms;
 
@@ -43,30 +43,12 @@ namespace Xam.Forms.VideoPlayer
 
         public bool AutoPlay { get; set; }
 
-        public bool IsPlaying { get; private set; }
-
         public event EventHandler PlayCompletion;
         public event EventHandler<PlayErrorEventArgs> PlayError;
 
-        public void Play()
-        {
-            if (Source == null || string.IsNullOrEmpty(Source.Uri))
-            {
-                PlayError?.Invoke(this, new PlayErrorEventArgs("No source"));
-                return;
-            }
-            IsPlaying = true;
-        }
-
+        /// <summary>Nothing plays here, so there is nothing to stop.</summary>
         public void Stop()
         {
-            IsPlaying = false;
-        }
-
-        public void Complete()
-        {
-            IsPlaying = false;
-            PlayCompletion?.Invoke(this, EventArgs.Empty);
         }
     }
 }
