@@ -31,6 +31,7 @@ namespace Tests
         public static Xamarin.Forms.Application Phone(string platform)
         {
             Platform.Phone.Init(platform);
+            NordaLix.Xamarin.PlatformUtilsAndroid.Activity = Platform.Phone.Activity;
             return new Xamarin.Forms.Application();
         }
 

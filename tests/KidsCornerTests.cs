@@ -99,13 +99,13 @@ namespace Tests
         }
 
         [Fact]
-        public void SearchListsMatchingVideosAndKeepsTheListWhenNothingMatches()
+        public void SearchListsMatchingVideosAndEmptiesTheListWhenNothingMatches()
         {
             var screens = Host.Run("KidsCorner", "iOS", "tap Search", "search pancake", "search zzzz");
             Assert.Equal(0, Cells(screens[1]));
             Assert.Contains("label: The Great Pancake Race", screens[2]);
             Assert.Equal(1, Cells(screens[2]));
-            Assert.Equal(1, Cells(screens[3]));
+            Assert.Equal(0, Cells(screens[3]));
         }
 
         [Fact]

@@ -87,7 +87,7 @@ namespace Tests
             Assert.True(utils.DialNumber("TEL:(555) 123"));
             PlatformUtilsInterface.OpenUrl("not a link");
             PlatformUtilsInterface.OpenUrl("https://www.oblavel.com/help");
-            Assert.StartsWith("open tel:-555)-123\nopen https://www.oblavel.com/help\n(no page)", screen.Execute("show"));
+            Assert.StartsWith("open tel:555-123\nopen https://www.oblavel.com/help\n(no page)", screen.Execute("show"));
             Assert.Equal(("Font.ttf#Font", "Font.ttf#Name"), (utils.GetFont("Font.ttf"), utils.GetFont("Font.ttf", "Name")));
             Assert.Equal((1, 1.5, "a"), (PlatformUtilsInterface.OnPlatform(1, 2), PlatformUtilsInterface.OnPlatform(1.5, 2, 3), PlatformUtilsInterface.OnPlatform("a", "w", "m", "i")));
 

@@ -71,7 +71,7 @@ namespace Tests
         {
             var ios = GearTube.Run("iOS", "tap Truing");
             Assert.Contains("< == Truing a Wheel in Ten Minutes ==\n  table:\n    cell:\n      web: https://www.youtube.com/embed/ESsBL_4fWrv\n" +
-                "      label: Truing a Wheel in Ten Minutes\n      label: Truing a Wheel in Ten Minutes. An invented video for the stand-in YouTube service.", ios[1]);
+                "      label: Truing a Wheel in Ten Minutes\n      label: Feb 1, 2022\n      label: Truing a Wheel in Ten Minutes. An invented video for the stand-in YouTube service.", ios[1]);
 
             string thumbnail = "tappable: image: url " + GearTube.Url + "/img/yt/vi/ESsBL_4fWrv/hqdefault.jpg image: resource NordaLix.Images.play.png";
             var raw = GearTube.RunWith("raw", "Android", "tap Truing", "tap " + thumbnail, "back");
@@ -93,7 +93,7 @@ namespace Tests
             Assert.Equal(new[] { "The Sleepy Owl", "Counting Stars" }, GearTube.Labels(s[5]).Where(l => !l.EndsWith(" ago")));
             Assert.Equal(new[] { "The Sleepy Owl", "Counting Stars", "Moon Boat" }, GearTube.Labels(s[6]).Where(l => !l.EndsWith(" ago")));
             Assert.Contains("< == Moon Boat ==\n  table:\n    cell:\n      video: " + GearTube.Url + "/media/vimeo/612000123-1080p.mp4\n" +
-                "      label: Moon Boat\n      label: Moon Boat: an invented short for the stand-in Vimeo service.", s[7]);
+                "      label: Moon Boat\n      label: May 2, 2024\n      label: Moon Boat: an invented short for the stand-in Vimeo service.", s[7]);
             Assert.Contains("image: error Invalid URI: The URI is empty.\n      label: Drafts\n", s[9]);
             Assert.Contains(GearTube.Cell("/img/vimeo/v612000123-640x360.jpg", "Trailers"), s[9]);
             Assert.Contains(GearTube.Cell("/img/vimeo/v612000112-640x360.jpg", "Season One"), s[10]);
@@ -166,7 +166,7 @@ namespace Tests
             Assert.EndsWith("== Pages ==\n  tappable:\n    label: " + error + "\n      Tap To Retry\n", s[7]);
             Assert.StartsWith(error + "\n", s[8]);
             Assert.EndsWith("== Pages ==\n  tappable:\n    label: " + error + "\n      Tap To Retry\n", s[8]);
-            Assert.Contains("label: Each review gives a quality rating from one to four stars and an acceptability score from -4 to +4.See [all movie reviews].", s[12]);
+            Assert.Contains("label: How We Review Movies\n      label: Mar 1, 2024\n      label: Each review gives a quality rating from one to four stars and an acceptability score from -4 to +4.\n        See [all movie reviews].", s[12]);
             Assert.StartsWith("open " + GearTube.Url + "/category/movies/\n", s[13]);
         }
 

@@ -33,6 +33,7 @@ public static class Program
         string option = args.Length > 3 ? args[3] : "";
 
         Phone.Init(platform, "Phone", properties);
+        NordaLix.Xamarin.PlatformUtilsAndroid.Activity = Phone.Activity;
         YouTube.API_URL = server + "/youtube/v3/";
         YouTube.RSS_URL = server + "/feeds/videos.xml?channel_id=";
         Vimeo.API_URL = server + "/vimeo";
@@ -67,9 +68,9 @@ public class GearTubeApp : Application
             var store = new iTunesItem(null, "search") { Title = "App Store", IsSingle = false };
             store.SetField("term", "OblaVel");
             store.SetField("media", iTunes.MEDIA_SOFTWARE);
-            var notes = new Item { Title = "Notes", IsSingle = false };
+            var notes = new StaticItem { Title = "Notes", IsSingle = false };
             notes.AddChild(new Note { Title = "Workshop rules", Body = "Wear gloves. Tidy up." });
-            notes.AddChild(new StaticItem { Title = "About", Body = "<p>Repair videos from <b>Gear Garage</b>.</p>" });
+            notes.AddChild(new About { Title = "About", Body = "<p>Repair videos from <b>Gear Garage</b>.</p>" });
             app.Extras.AddRange(new Item[]
             {
                 new VimeoAlbumList { Title = "Albums" },
@@ -93,8 +94,15 @@ public class GearTubeApp : Application
             CrossInAppBilling.Current.SetProduct("geartube.monthly", "$1.99");
         }
         app.Init(this, typeof(GearTubeApp).Assembly);
-        Nx.AddPageRenderer(typeof(StaticItem), new HtmlRenderer());
+        Nx.AddPageRenderer(typeof(About), new HtmlRenderer());
     }
+}
+
+/// <summary>
+/// A fixed page of HTML, shown by the HtmlRenderer registered for it.
+/// </summary>
+public class About : StaticItem
+{
 }
 
 /// <summary>

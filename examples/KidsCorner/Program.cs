@@ -19,6 +19,7 @@ public static class Program
         string properties = args.Length > 2 ? args[2] : Path.Combine(Path.GetTempPath(), "kidscorner.properties");
 
         Phone.Init(platform, "Phone", properties);
+        NordaLix.Xamarin.PlatformUtilsAndroid.Activity = Phone.Activity;
         App.WEBSITE = server;
         App.WORDPRESSKEY = "kidscorner-demo-key";
         PritarioPublisher.ITUNES = "1555000111";

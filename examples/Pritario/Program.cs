@@ -19,6 +19,7 @@ public static class Program
         string properties = args.Length > 2 ? args[2] : Path.Combine(Path.GetTempPath(), "pritario.properties");
 
         Phone.Init(platform, args.Length > 3 ? args[3] : "Phone", properties);
+        NordaLix.Xamarin.PlatformUtilsAndroid.Activity = Phone.Activity;
         // Setting the site runs Pritario's static constructor, which registers its review renderers.
         Pritario.Pritario.Site = new Wordpress(server);
 

@@ -27,6 +27,9 @@ namespace Platform
 
         public static string Platform { get; private set; }
 
+        /// <summary>On Android, the app's one activity, which the host hands to the app.</summary>
+        public static global::Android.App.Activity Activity { get; private set; }
+
         /// <summary>HTTP requests under way, which the Screen waits for as the phone's user does.</summary>
         internal static int Requests;
 
@@ -41,6 +44,7 @@ namespace Platform
         public static void Init(string platform = "Android", string idiom = "Phone", string propertiesFile = null)
         {
             Platform = platform;
+            Activity = platform == "Android" ? new global::Android.App.Activity() : null;
             PropertiesFile = propertiesFile ?? Path.Combine(Path.GetTempPath(), "phone-properties-" + Guid.NewGuid().ToString("N") + ".xml");
             Device.PlatformServices = new Services();
             Device.SetIdiom((TargetIdiom)Enum.Parse(typeof(TargetIdiom), idiom, true));

@@ -160,14 +160,13 @@ namespace NordaLix.Api
         }
 
         /// <summary>
-        /// Loads the results for term and answers whether anything was found.
+        /// Loads the results for term and answers whether they loaded; none found is an empty list.
         /// </summary>
         public async Task<bool> Search(string term)
         {
             SearchTerm = term;
             Clear();
-            await LoadData();
-            return Children != null && Children.Count > 0;
+            return await LoadData();
         }
 
         /// <summary>

@@ -174,7 +174,7 @@ namespace NordaLix.UI
                         stack.Children.Add(own);
                     }
                 }
-                if (design.PageBody > OWNERDATE) {
+                if (design.PageBody >= OWNERDATE) {
                     // A default DateTime counts as no date, so no empty date label is added.
                     var created = item.Created != default(System.DateTime) ? item.Created.FormatMedium() : "";
                     if (!StringUtils.Blank(created))

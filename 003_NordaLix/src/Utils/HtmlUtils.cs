@@ -8,8 +8,8 @@ namespace NordaLix.Utils
     public static class HtmlUtils
     {
         /// <summary>
-        /// Markup to plain text that keeps its anchors: breaks become newlines, other tags go,
-        /// entities are decoded. "&lt;p&gt;Tom &amp;amp; Jerry&lt;/p&gt;" gives "Tom &amp; Jerry". Null stays null.
+        /// Markup to plain text that keeps its anchors: breaks and paragraph ends become newlines,
+        /// other tags go, entities are decoded. "&lt;p&gt;Tom &amp;amp; Jerry&lt;/p&gt;" gives "Tom &amp; Jerry". Null stays null.
         /// </summary>
         public static string DecodeHtml(string text)
         {
@@ -20,7 +20,7 @@ namespace NordaLix.Utils
 
         public static string RemoveBreaks(string text)
         {
-            return Regex.Replace(text, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase);
+            return Regex.Replace(text, @"<br\s*/?>|</p>\s*", "\n", RegexOptions.IgnoreCase);
         }
 
         public static string Iframe(string url)

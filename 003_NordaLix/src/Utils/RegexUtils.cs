@@ -6,7 +6,7 @@ namespace NordaLix.Utils
     {
         public static string StripWhiteSpace(string text)
         {
-            return Regex.Replace(text, @"\s+", "");
+            return text == null ? "" : Regex.Replace(text, @"\s+", "");
         }
 
         /// <summary>

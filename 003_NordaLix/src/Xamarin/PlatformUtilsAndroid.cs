@@ -9,11 +9,11 @@ namespace NordaLix.Xamarin
 {
 	/// <summary>
 	/// NordaLix's Android platform code. Activity is the app's activity, whose window the status bar
-	/// follows.
+	/// follows; the Android host hands it in.
 	/// </summary>
 	public class PlatformUtilsAndroid : PlatformUtilsInterface
 	{
-		public static Activity Activity { get; set; } = new Activity();
+		public static Activity Activity { get; set; }
 
 		public override void Init()
 		{

@@ -4,6 +4,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 
 
 using Xamarin.Forms;
@@ -50,10 +51,11 @@ namespace NordaLix.Xamarin
 
 		public virtual bool DialNumber(String number)
 		{
-			// The number is lower-cased first, so a "TEL:" prefix is stripped too. Example:
-			// "TEL:(555) 123" becomes "tel:-555)-123", then "-555)-123".
-			number = number.Replace('(', ' ').Replace(' ', '-').ToLower();
+			// The number is lower-cased first, so a "TEL:" prefix is stripped too; then spaces become
+			// dashes and only digits and dashes stay. Example: "TEL:(555) 123" becomes "555-123".
+			number = number.ToLower();
 			number = number.StartsWith(TEL) ? number.Substring(TEL.Length) : number;
+			number = Regex.Replace(number.Trim().Replace(' ', '-'), "[^0-9-]", "");
 
 			return DialNumberImp(number);
 		}

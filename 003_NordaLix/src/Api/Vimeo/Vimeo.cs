@@ -88,6 +88,7 @@ namespace NordaLix.Api.Vimeo
         public async override System.Threading.Tasks.Task<bool> LoadDataImplementation()
         {
             LastPage = false;
+            Page = 1;
             SetProjects(await GetPage(1));
             return true;
         }

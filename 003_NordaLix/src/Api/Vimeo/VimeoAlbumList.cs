@@ -94,6 +94,7 @@ namespace NordaLix.Api.Vimeo
         public async override System.Threading.Tasks.Task<bool> LoadDataImplementation()
         {
             LastPage = false;
+            Page = 1;
             SetAlbums(await GetPage(1));
             return true;
         }

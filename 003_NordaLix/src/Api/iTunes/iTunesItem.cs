@@ -28,6 +28,9 @@ namespace NordaLix.Api.iTunes
         {
             this.FirstIsItem = true;
             this.SetJson(json);
+            // It reloads itself by a lookup of its own id.
+            this.Path = iTunes.LOOKUP;
+            this.SetField(iTunes.FIELD_ID, Id);
         }
 
         public iTunesItem(string suffix) : base(null, ITUNES_PREFIX, suffix)
