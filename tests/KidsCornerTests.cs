@@ -3,10 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using NordaLix.Api.Wordpress;
-using NordaLix.UI;
-using NordaLix.Xamarin;
-using Platform;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
@@ -133,25 +129,23 @@ namespace Tests
             Assert.DoesNotContain("[Logout]", ios[1]);
             Assert.Contains("open https://apps.apple.com/us/app/family-corner/id1555000202", ios[2]);
         }
+
+        [Fact]
+        public void PausesTheShownVideoWhenTheAppSleepsAndResumesItWhenItWakes()
+        {
+            var android = LoggedIn("Android", "tap Movies", "tap Robo Garden", "sleep", "resume");
+            Assert.StartsWith("android webview: paused\n", android[3]);
+            Assert.StartsWith("android webview: resumed\n", android[4]);
+
+            var ios = Host.Run("KidsCorner", "iOS", "tap Movies", "tap Robo Garden", "sleep", "resume");
+            Assert.StartsWith("tabs:", ios[3]);
+            Assert.StartsWith("tabs:", ios[4]);
+        }
     }
 
     [Collection("Phone")]
     public class KidsCornerInProcessTests
     {
-        [Fact]
-        public void PauseAndResumeReachTheAndroidWebViewOfTheShownVideo()
-        {
-            var app = Host.Phone("Android");
-            app.MainPage = new ContentPage { Content = SimpleHeaderRenderer.GetEmbed("<iframe src=\"https://example.com/v\"></iframe>", NordaLix.NordaLix.Design) };
-            new Screen(app);
-            var native = NordaLix.NordaLix.CurrentWebView.Renderer.GetWebView();
-
-            NordaLix.NordaLix.PauseMedia();
-            Assert.True(native.IsPaused);
-            NordaLix.NordaLix.ResumeMedia();
-            Assert.False(native.IsPaused);
-        }
-
         [Fact]
         public async Task SignInAnswersFollowTheSite()
         {

@@ -87,6 +87,14 @@ namespace KidsCorner {
             NordaLix.NordaLix.Tabs(GetMenu());
         }
 
+        protected override void OnSleep() {
+            NordaLix.NordaLix.PauseMedia();
+        }
+
+        protected override void OnResume() {
+            NordaLix.NordaLix.ResumeMedia();
+        }
+
         public static async Task<bool> Test() {
             return true;
         }

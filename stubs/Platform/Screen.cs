@@ -446,11 +446,15 @@ namespace Platform
                 case "show":
                 case "":
                     break;
+                case "sleep":
                 case "quit":
                     app.SendSleep();
                     break;
+                case "resume":
+                    app.SendResume();
+                    break;
                 default:
-                    Phone.Print("unknown command: " + command + " (tap, type, return, search, back, scroll, refresh, show, quit)");
+                    Phone.Print("unknown command: " + command + " (tap, type, return, search, back, scroll, refresh, sleep, resume, show, quit)");
                     break;
             }
         }
