@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using NordaLix.Api.YouTube;
+using Platform;
 using Xunit;
 
 namespace Tests
@@ -76,7 +79,7 @@ namespace Tests
             string thumbnail = "tappable: image: url " + GearTube.Url + "/img/yt/vi/ESsBL_4fWrv/hqdefault.jpg image: resource NordaLix.Images.play.png";
             var raw = GearTube.RunWith("raw", "Android", "tap Truing", "tap " + thumbnail, "back");
             Assert.Contains("      tappable:\n        image: url " + GearTube.Url + "/img/yt/vi/ESsBL_4fWrv/hqdefault.jpg\n        image: resource NordaLix.Images.play.png\n", raw[1]);
-            Assert.StartsWith("android window: flags Fullscreen\n< ==  ==\n  video: \n", raw[2]);
+            Assert.StartsWith("android window: flags Fullscreen\n< ==  ==\n  video: " + GearTube.Url + "/media/yt/ESsBL_4fWrv-720p.mp4\n", raw[2]);
             Assert.StartsWith("android window: flags 0\n", raw[3]);
             Assert.Contains("< == Truing a Wheel in Ten Minutes ==", raw[3]);
         }
@@ -123,6 +126,21 @@ namespace Tests
             Assert.Equal(new[] { "OblaVel Notes", "[OblaVel]", "A plain notebook for ideas and lists." }, GearTube.Labels(s[3]));
             Assert.Equal(new[] { "GearTube Garage", "OblaVel Notes" }, GearTube.Labels(s[5]));
             Assert.StartsWith("open https://apps.apple.com/us/app/oblavel-notes/id1432564302?uo=4&at=geartube\n", s[6]);
+        }
+    }
+
+    /// <summary>In this process, on the phone stand-in (process-wide, so alone).</summary>
+    [Collection("Phone")]
+    public class YouTubeStreamTests
+    {
+        [Fact]
+        public async Task AVideoYouTubeWontPlayHasNoStream()
+        {
+            Host.Phone("Android");
+            YouTube.Http = Network.Client(GearTube.Url);
+            var video = new YouTubeVideo("NoSuchVideo");
+            Assert.True(await video.LoadOptional());
+            Assert.Null(video.StreamUrl);
         }
     }
 

@@ -36,6 +36,7 @@ public static class Program
         NordaLix.Xamarin.PlatformUtilsAndroid.Activity = Phone.Activity;
         YouTube.API_URL = server + "/youtube/v3/";
         YouTube.RSS_URL = server + "/feeds/videos.xml?channel_id=";
+        YouTube.Http = Network.Client(server);
         Vimeo.API_URL = server + "/vimeo";
         Vimeo.AccessToken = "geartube-demo-token";
         Vimeo.PerPage = 2;

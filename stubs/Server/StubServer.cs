@@ -74,6 +74,8 @@ namespace Server
             if (p.StartsWith("/wp-json/")) return WordPress(c, p.Substring(9).TrimEnd('/'));
             if (p.StartsWith("/youtube/v3/")) return YouTube(c, p.Substring(12).TrimEnd('/'));
             if (p == "/feeds/videos.xml") return YouTubeFeed(c);
+            if (p == "/sw.js_data" || p == "/youtubei/v1/player") return YouTubePlayer(c, p);
+            if (p.StartsWith("/media/yt/")) { c.Response.ContentType = "video/mp4"; return c.Response.Body.WriteAsync(Clip).AsTask(); }
             if (p.StartsWith("/vimeo/")) return Vimeo(c, p.Substring(6).TrimEnd('/'));
             if (p == "/itunes/lookup" || p == "/itunes/search") return ITunes(c, p.Substring(8));
             if (p == "/api/" || p == "/api") return Catalogue(c);

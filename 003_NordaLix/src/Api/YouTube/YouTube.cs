@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NordaLix.Utils;
+using YoutubeExplode;
+using YoutubeExplode.Exceptions;
+using YoutubeExplode.Videos.Streams;
 
 namespace NordaLix.Api.YouTube
 {
@@ -27,6 +31,8 @@ namespace NordaLix.Api.YouTube
 
         public static string API_URL = "https://www.googleapis.com/youtube/v3/";
         public static string RSS_URL = "https://www.youtube.com/feeds/videos.xml?channel_id=";
+        /// <summary>The HttpClient a video's streams are found with; a host can hand in its own.</summary>
+        public static HttpClient Http = new HttpClient();
         public static string EMBED = "https://www.youtube.com/embed/";
         public static string WATCH = "https://www.youtube.com/watch?v=";
 
@@ -130,6 +136,22 @@ namespace NordaLix.Api.YouTube
             JArray items = JsonUtils.GetArray(json, "items");
             if (items != null && items.Count > 0)
                 SetJson((JObject)items[0]["snippet"]);
+            return true;
+        }
+
+        /// <summary>
+        /// StreamUrl is the video's best muxed (audio and video) stream; a video YouTube won't play has none.
+        /// </summary>
+        public override async Task<bool> LoadOptional()
+        {
+            try
+            {
+                StreamManifest manifest = await new YoutubeClient(YouTube.Http).Videos.Streams.GetManifestAsync(Id);
+                StreamUrl = manifest.GetMuxedStreams().GetWithHighestVideoQuality().Url;
+            }
+            catch (VideoUnplayableException)
+            {
+            }
             return true;
         }
     }
