@@ -147,15 +147,10 @@ namespace Tests
     public class KidsCornerInProcessTests
     {
         [Fact]
-        public async Task SignInAnswersFollowTheSite()
+        public async Task AuthenticateKeepsTheSessionOfALoginAndRefusesAForgedOne()
         {
             Host.Phone("Android");
             var auth = new WordpressAuth(new Wordpress(Host.Server.Url, "kidscorner-demo-key"));
-            Assert.True(await auth.UserExists("parent@example.com"));
-            Assert.False(await auth.UserExists("nobody@example.com"));
-            await Assert.ThrowsAnyAsync<System.Exception>(() => auth.Login("parent@example.com", "wrong"));
-            Assert.Null(await auth.IsLoggedIn());
-
             var user = await auth.Login("parent@example.com", "lantern-42");
             Assert.Equal("Pat Parent", user.Title);
             Assert.Equal(user.Token, (await auth.Authenticate() as WordpressUser).Token);

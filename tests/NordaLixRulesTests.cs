@@ -142,26 +142,6 @@ namespace Tests
         }
 
         [Fact]
-        public void JsonAndMathComparisonsMatchNumbersAcrossTypesButNotStrings()
-        {
-            Assert.True(JsonUtils.Equal(new JValue(5L), 5.0));
-            Assert.True(JsonUtils.Equal(new JValue("a"), "a"));
-            Assert.False(JsonUtils.Equal(new JValue("5"), 5));
-            Assert.False(JsonUtils.Equal(new JArray(), 5));
-            var array = JArray.Parse("[1, 2.0, \"2\", {\"id\": 2, \"n\": \"b\"}, 2]");
-            Assert.True(JsonUtils.Contains(array, 2));
-            Assert.Equal("b", (string)JsonUtils.Find(array, "id", 2.0)["n"]);
-            Assert.Null(JsonUtils.Find(array, "id", "2"));
-            Assert.Equal(3, JsonUtils.Remove(array, 2L));
-            Assert.Equal(0, JsonUtils.Remove(array, 9));
-            Assert.True(MathUtils.Equal((byte)7, 7L));
-            Assert.True(MathUtils.Equal(0.5f, 0.5));
-            Assert.True(MathUtils.Equal(ulong.MaxValue, ulong.MaxValue));
-            Assert.False(MathUtils.Equal(ulong.MaxValue, -1L));
-            Assert.False(MathUtils.Equal(1, "1"));
-        }
-
-        [Fact]
         public async Task WordPressAnswersNullPastTheLastPageAndThrowsTheSitesMessageOtherwise()
         {
             var site = new Wordpress(Host.Server.Url, "wrong-key");

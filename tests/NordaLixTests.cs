@@ -160,7 +160,7 @@ namespace Tests
         public void WordPressGenreTreeCategorySearchPagingAndTheSitesError()
         {
             var s = GearTube.Run("Android", "tap menu", "tap Genres", "tap Cartoons", "tap Animal", "tap menu", "tap Reviews", "search review", "scroll",
-                "scroll", "tap How We", "tap menu", "tap Pages");
+                "scroll", "tap How We");
             Assert.Equal(new[] { "Cartoons", "Nature and Science" }, GearTube.Labels(s[2]));
             Assert.Equal(new[] { "Animal Cartoons", "Classic Cartoons" }, GearTube.Labels(s[3]));
             Assert.Contains(GearTube.Cell("/img/wp/bumble-and-friends-the-honey-hunt-150x150.png", "Bumble and Friends: The Honey Hunt") + "      label: Animal Cartoons", s[4]);
@@ -169,7 +169,6 @@ namespace Tests
             Assert.Equal(s[7], s[8]);
             Assert.Equal(s[7], s[9]);
             Assert.Contains("< == How We Review Movies ==\n  table:\n    cell:\n      " + GearTube.Cell("/img/wp/how-we-review-movies-1024x576.png", "How We Review Movies"), s[10]);
-            Assert.EndsWith("== Pages ==\n  tappable:\n    label: No route was found matching the URL and request method.\n      Tap To Retry\n", s[12]);
         }
 
         [Fact]

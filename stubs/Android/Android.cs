@@ -1,6 +1,6 @@
 // Stand-in for the Android device API and Xamarin.Forms' Android platform types that NordaLix's
 // AdvancedWebViewRenderer uses. There is no Android device here: the native WebView keeps its
-// state (paused, scroll bars, background, touch handlers) so the renderer's work can be seen.
+// state (paused, scroll bars, touch handlers) so the renderer's work can be seen.
 using System;
 using System.ComponentModel;
 
@@ -17,16 +17,7 @@ namespace Android.Graphics
     {
         public Color(int r, int g, int b, int a)
         {
-            R = (byte)r;
-            G = (byte)g;
-            B = (byte)b;
-            A = (byte)a;
         }
-
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
-        public byte A { get; }
     }
 }
 
@@ -34,19 +25,11 @@ namespace Android.Views
 {
     public enum MotionEventActions
     {
-        Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3
+        Move = 2
     }
 
     public class MotionEvent
     {
-        public MotionEvent(MotionEventActions action)
-        {
-            Action = action;
-        }
-
         public MotionEventActions Action { get; }
     }
 
@@ -54,32 +37,21 @@ namespace Android.Views
     {
         public class TouchEventArgs : EventArgs
         {
-            public TouchEventArgs(bool handled, MotionEvent e)
-            {
-                Handled = handled;
-                Event = e;
-            }
-
             public bool Handled { get; set; }
             public MotionEvent Event { get; }
         }
 
         public View(Content.Context context)
         {
-            Context = context;
         }
-
-        public Content.Context Context { get; }
 
         public bool VerticalScrollBarEnabled { get; set; } = true;
         public bool HorizontalScrollBarEnabled { get; set; } = true;
-        public Graphics.Color BackgroundColor { get; private set; } = new Graphics.Color(255, 255, 255, 255);
 
         public event EventHandler<TouchEventArgs> Touch;
 
         public void SetBackgroundColor(Graphics.Color color)
         {
-            BackgroundColor = color;
         }
     }
 }

@@ -173,8 +173,6 @@ namespace Platform
                     return new SizeRequest(new Size(Math.Min(text.Split('\n').Max(p => p.Length) * letter, width), lines * size * 1.3));
                 case Button b:
                     return new SizeRequest(new Size(Math.Min((b.Text ?? "").Length * b.FontSize / 2 + 32, width), b.FontSize * 1.3 + 24));
-                case Editor _:
-                    return new SizeRequest(new Size(width, 96));
                 case InputView _:
                     return new SizeRequest(new Size(width, 48));
                 case Image _:

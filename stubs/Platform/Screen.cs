@@ -72,8 +72,6 @@ namespace Platform
 
         Page Root => app.NavigationProxy.ModalStack.LastOrDefault() ?? app.MainPage;
 
-        public Page CurrentPage => Chain(Root).LastOrDefault();
-
         public string Render() => See().Text.ToString();
 
         /// <summary>Runs one command, waits for the work it started to settle, answers what was printed and the screen.</summary>
@@ -273,9 +271,6 @@ namespace Platform
                 case Entry entry:
                     look.Line(indent, $"entry {entry.Placeholder}: {(entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text)}");
                     break;
-                case Editor editor:
-                    look.Line(indent, $"editor {editor.Placeholder}: {editor.Text}");
-                    break;
                 case Image image:
                     look.Line(indent, "image: " + Source(look, image.Source));
                     break;
@@ -352,7 +347,6 @@ namespace Platform
                 case null: return "none";
                 case FileImageSource file: return "file " + file.File;
                 case UriImageSource uri: return "url " + uri.Uri;
-                case FontImageSource font: return "glyph " + font.Glyph;
                 case StreamImageSource stream:
                     return "resource " + (Captured(stream.Stream) ?? "stream");
             }

@@ -33,8 +33,6 @@ namespace Plugin.InAppBilling
 {
     public class InAppBillingProduct
     {
-        public string ProductId { get; set; }
-        public string Name { get; set; }
         public string LocalizedPrice { get; set; }
     }
 
@@ -60,7 +58,7 @@ namespace Plugin.InAppBilling
         public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds)
         {
             return Task.FromResult<IEnumerable<InAppBillingProduct>>(productIds.Where(prices.ContainsKey)
-                .Select(id => new InAppBillingProduct { ProductId = id, Name = id, LocalizedPrice = prices[id] }).ToList());
+                .Select(id => new InAppBillingProduct { LocalizedPrice = prices[id] }).ToList());
         }
 
         /// <summary>No payment can be made here, so every purchase is refused as the store refuses one.</summary>

@@ -2,7 +2,6 @@
 // (/api/?_method=getAndroidApps&publisher=|app=) and SoundCloud user feeds
 // (/users/soundcloud:users:{id}/sounds.rss, RSS with the itunes namespace), answering from
 // data/itunes.json, data/android.json and data/soundcloud.json.
-using System.Globalization;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
 using Microsoft.AspNetCore.Http;
@@ -13,18 +12,10 @@ namespace Server
     {
         JsonNode itunes, android, soundcloud;
 
-        static string PrimaryId(JsonNode x) => S(x, S(x, "wrapperType") == "artist" ? "artistId" : S(x, "wrapperType") == "collection" ? "collectionId" : "trackId");
+        static string PrimaryId(JsonNode x) => S(x, S(x, "wrapperType") == "artist" ? "artistId" : "trackId");
 
-        // Which results a media or entity value selects.
-        static bool OfKind(string kind, JsonNode x) => kind switch
-        {
-            "software" or "iPadSoftware" => S(x, "wrapperType") == "software",
-            "podcast" => S(x, "kind") == "podcast",
-            "music" or "musicTrack" or "song" => S(x, "kind") == "song",
-            "album" => S(x, "wrapperType") == "collection",
-            "all" => S(x, "wrapperType") != "artist",
-            _ => false
-        };
+        // The results a media or entity value selects: the code asks only for software.
+        static bool OfKind(string kind, JsonNode x) => kind == "software" && S(x, "wrapperType") == "software";
 
         Task ITunes(HttpContext c, string call)
         {
@@ -42,14 +33,12 @@ namespace Server
                     var main = all.FirstOrDefault(x => PrimaryId(x) == id);
                     if (main == null) continue;
                     results.Add(main);
-                    string owner = S(main, "wrapperType") == "artist" ? "artistId" : "collectionId";
-                    if (entity != "") results.AddRange(all.Where(x => x != main && OfKind(entity, x) && S(x, owner) == id).Take(limit.Value));
+                    if (entity != "") results.AddRange(all.Where(x => x != main && OfKind(entity, x) && S(x, "artistId") == id).Take(limit.Value));
                 }
             }
             else
             {
-                var hits = all.Where(x => term != "" && OfKind(entity != "" ? entity : Q(c, "media") == "" ? "all" : Q(c, "media"), x) && Matches(term, S(x, "trackName"), S(x, "collectionName"), S(x, "artistName")));
-                if (Q(c, "sort") == "recent") hits = hits.OrderByDescending(x => S(x, "releaseDate"));
+                var hits = all.Where(x => term != "" && OfKind(entity != "" ? entity : Q(c, "media"), x) && Matches(term, S(x, "trackName"), S(x, "artistName")));
                 results.AddRange(hits.Take(Math.Min(limit.Value, 200)));
             }
             return Json(c, 200, new JsonObject { ["resultCount"] = results.Count, ["results"] = new JsonArray(results.Select(Clone).ToArray()) });
@@ -71,8 +60,6 @@ namespace Server
             return Json(c, 200, new JsonObject { ["results"] = new JsonArray(list) });
         }
 
-        static string Rfc822(string date) => DateTime.Parse(date, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).ToString("ddd, dd MMM yyyy HH:mm:ss +0000", CultureInfo.InvariantCulture);
-
         // The user's tracks, newest first, as SoundCloud's podcast RSS.
         Task SoundCloud(HttpContext c, string id)
         {
@@ -80,23 +67,11 @@ namespace Server
             if (u == null) return Send(c, 404, "Not Found", "text/plain");
             XNamespace it = "http://www.itunes.com/dtds/podcast-1.0.dtd", atom = "http://www.w3.org/2005/Atom";
             var tracks = u["tracks"].AsArray().OrderByDescending(t => S(t, "published")).ToList();
-            string image = $"~/img/soundcloud/u{id}-3000x3000.jpg", self = $"~/users/soundcloud:users:{id}/sounds.rss";
             var channel = new XElement("channel",
-                new XElement(atom + "link", new XAttribute("href", self), new XAttribute("rel", "self"), new XAttribute("type", "application/rss+xml")),
-                new XElement("title", S(u, "title")), new XElement("link", S(u, "link")),
-                new XElement("pubDate", tracks.Count > 0 ? Rfc822(S(tracks[0], "published")) : ""), new XElement("lastBuildDate", tracks.Count > 0 ? Rfc822(S(tracks[0], "published")) : ""),
-                new XElement("ttl", 60), new XElement("language", "en"), new XElement("copyright", "All rights reserved"),
-                new XElement("description", S(u, "description")), new XElement(it + "subtitle", S(u, "description")),
-                new XElement(it + "owner", new XElement(it + "name", S(u, "author")), new XElement(it + "email", S(u, "email"))),
-                new XElement(it + "author", S(u, "author")), new XElement(it + "explicit", "no"), new XElement(it + "image", new XAttribute("href", image)),
-                new XElement("image", new XElement("url", image), new XElement("title", S(u, "title")), new XElement("link", S(u, "link"))),
-                new XElement(it + "category", new XAttribute("text", "TV & Film")),
+                new XElement("title", S(u, "title")), new XElement("link", S(u, "link")), new XElement("description", S(u, "description")),
+                new XElement("image", new XElement("url", $"~/img/soundcloud/u{id}-3000x3000.jpg")),
                 tracks.Select(t => new XElement("item",
-                    new XElement("guid", new XAttribute("isPermaLink", "false"), "tag:soundcloud,2010:tracks/" + S(t, "id")),
-                    new XElement("title", S(t, "title")), new XElement("pubDate", Rfc822(S(t, "published"))), new XElement("link", S(u, "link") + "/" + S(t, "slug")),
-                    new XElement(it + "duration", S(t, "duration")), new XElement(it + "author", S(u, "author")), new XElement(it + "explicit", "no"),
-                    new XElement(it + "summary", S(t, "summary")), new XElement(it + "subtitle", S(t, "summary")), new XElement("description", S(t, "summary")),
-                    new XElement("enclosure", new XAttribute("type", "audio/mpeg"), new XAttribute("url", $"~/media/soundcloud/{S(t, "id")}.mp3"), new XAttribute("length", 0)),
+                    new XElement("title", S(t, "title")), new XElement("link", S(u, "link") + "/" + S(t, "slug")), new XElement(it + "summary", S(t, "summary")),
                     new XElement(it + "image", new XAttribute("href", $"~/img/soundcloud/t{S(t, "id")}-3000x3000.jpg")))));
             var rss = new XElement("rss", new XAttribute("version", "2.0"), new XAttribute(XNamespace.Xmlns + "itunes", it), new XAttribute(XNamespace.Xmlns + "atom", atom), channel);
             return Send(c, 200, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" + rss, "application/rss+xml; charset=utf-8");

@@ -3,8 +3,6 @@
 // catalogue, SoundCloud user feeds), all on one host at 127.0.0.1, answering from the JSON files in data/.
 // This file: start/stop, dispatch by path, and the helpers the services share.
 using System.Net;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -17,16 +15,16 @@ using Microsoft.Extensions.Logging;
 
 namespace Server
 {
-    public partial class StubServer : IDisposable
+    public partial class StubServer
     {
         WebApplication app;
         string dir;
 
         public string Url { get; private set; }
 
-        public static StubServer Start(int port = 0, string dataDir = null)
+        public static StubServer Start(int port = 0)
         {
-            var s = new StubServer { dir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "data") };
+            var s = new StubServer { dir = Path.Combine(AppContext.BaseDirectory, "data") };
             s.Load();
             var builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
@@ -37,12 +35,6 @@ namespace Server
             s.app.StartAsync().GetAwaiter().GetResult();
             s.Url = s.app.Urls.First().TrimEnd('/');
             return s;
-        }
-
-        public void Dispose()
-        {
-            app.StopAsync().GetAwaiter().GetResult();
-            ((IDisposable)app).Dispose();
         }
 
         // The host does not take over Ctrl+C/SIGTERM, so the process that started the server stops as usual.
@@ -117,8 +109,6 @@ namespace Server
         static int? Int(string s, int fallback) => s == "" ? fallback : int.TryParse(s, out int v) ? v : null;
 
         static string Hex(byte[] b) => Convert.ToHexString(b).ToLowerInvariant();
-
-        static string Etag(string s) => Convert.ToBase64String(SHA1.HashData(Encoding.UTF8.GetBytes(s))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
         static string Slug(string title) => string.Join("-", new string(WebUtility.HtmlDecode(title).ToLowerInvariant().Where(ch => ch != '\'' && ch != '\u2019').Select(ch => char.IsLetterOrDigit(ch) ? ch : ' ').ToArray()).Split(' ', StringSplitOptions.RemoveEmptyEntries));
     }

@@ -32,13 +32,8 @@ namespace Server
             return per > 0 && page > 0 ? (per.Value, page.Value) : null;
         }
 
-        static Task PagedJson(HttpContext c, List<JsonNode> all, int per, int page)
-        {
-            int pages = (all.Count + per - 1) / per;
-            c.Response.Headers["X-WP-Total"] = all.Count.ToString();
-            c.Response.Headers["X-WP-TotalPages"] = pages.ToString();
-            return Json(c, 200, new JsonArray(all.Skip((page - 1) * per).Take(per).ToArray()));
-        }
+        static Task PagedJson(HttpContext c, List<JsonNode> all, int per, int page) =>
+            Json(c, 200, new JsonArray(all.Skip((page - 1) * per).Take(per).ToArray()));
 
         IEnumerable<JsonNode> AllPosts => wp["posts"].AsArray();
 
@@ -67,20 +62,20 @@ namespace Server
         static JsonObject Images(string key) => new JsonObject
         {
             ["thumbnail"] = $"~/img/wp/{key}-150x150.png", ["medium"] = $"~/img/wp/{key}-300x169.png",
-            ["medium_large"] = $"~/img/wp/{key}-768x432.png", ["large"] = $"~/img/wp/{key}-1024x576.png", ["full"] = $"~/img/wp/{key}.png"
+            ["medium_large"] = $"~/img/wp/{key}-768x432.png", ["large"] = $"~/img/wp/{key}-1024x576.png"
         };
 
-        static JsonObject Rendered(string html) => new JsonObject { ["rendered"] = html, ["protected"] = false };
+        static JsonObject Rendered(string html) => new JsonObject { ["rendered"] = html };
 
         JsonNode Post(JsonNode x)
         {
             string slug = Slug(S(x, "title")), date = S(x, "date");
             var o = new JsonObject
             {
-                ["id"] = L(x, "id"), ["date"] = date, ["date_gmt"] = date, ["modified"] = date, ["slug"] = slug, ["status"] = "publish",
+                ["id"] = L(x, "id"), ["date"] = date,
                 ["type"] = S(x, "type"), ["link"] = "~/" + slug + "/", ["title"] = new JsonObject { ["rendered"] = S(x, "title") },
                 ["content"] = Rendered(S(x, "content")), ["excerpt"] = Rendered("<p>" + S(x, "excerpt") + "</p>\n"),
-                ["author"] = 1, ["featured_media"] = L(x, "id") + 5000, ["meta"] = Clone(x["meta"]) ?? new JsonObject(),
+                ["author"] = 1, ["meta"] = Clone(x["meta"]) ?? new JsonObject(),
                 ["featured_image_urls"] = Images(slug),
             };
             var details = new JsonObject();
@@ -88,7 +83,7 @@ namespace Server
                 if (x[route] is JsonArray ids)
                 {
                     o[route] = Clone(ids);
-                    details[route] = new JsonArray(ids.Select(id => TermDetail(route, tax.ToString(), FindTerm(tax.ToString(), (long)id))).ToArray());
+                    details[route] = new JsonArray(ids.Select(id => TermDetail(route, FindTerm(tax.ToString(), (long)id))).ToArray());
                 }
             o["terms_details"] = details;
             if (S(x, "type") == S(wp["types"], "wpvsvideos"))
@@ -101,10 +96,9 @@ namespace Server
 
         JsonNode FindTerm(string tax, long id) => wp["terms"][tax].AsArray().First(t => L(t, "id") == id);
 
-        JsonNode TermDetail(string route, string tax, JsonNode t) => new JsonObject
+        JsonNode TermDetail(string route, JsonNode t) => new JsonObject
         {
-            ["term_id"] = L(t, "id"), ["name"] = S(t, "name"), ["slug"] = Slug(S(t, "name")), ["term_group"] = 0, ["term_taxonomy_id"] = L(t, "id"),
-            ["taxonomy"] = tax, ["description"] = S(t, "description"), ["parent"] = L(t, "parent"), ["count"] = Count(route, L(t, "id")), ["filter"] = "raw"
+            ["term_id"] = L(t, "id"), ["name"] = S(t, "name"), ["description"] = S(t, "description"), ["parent"] = L(t, "parent"), ["count"] = Count(route, L(t, "id"))
         };
 
         // Terms come by name; a page past the end is an empty list, as WordPress answers for terms.
@@ -113,15 +107,14 @@ namespace Server
             var paging = Paging(c);
             if (paging == null) return Json(c, 400, WpError("rest_invalid_param", "Invalid parameter(s): page, per_page", 400));
             string parent = Q(c, "parent"), search = Q(c, "search");
-            bool hideEmpty = Q(c, "hide_empty") == "true" || Q(c, "hide_empty") == "1";
             var all = wp["terms"][tax].AsArray()
-                .Where(t => (parent == "" || S(t, "parent") == parent) && Matches(search, S(t, "name")) && (!hideEmpty || Count(route, L(t, "id")) > 0))
+                .Where(t => (parent == "" || S(t, "parent") == parent) && Matches(search, S(t, "name")))
                 .OrderBy(t => S(t, "name"), StringComparer.OrdinalIgnoreCase)
                 .Select(t => (JsonNode)new JsonObject
                 {
                     ["id"] = L(t, "id"), ["count"] = Count(route, L(t, "id")), ["description"] = S(t, "description"),
                     ["link"] = "~/" + (tax == "category" ? "category" : tax) + "/" + Slug(S(t, "name")) + "/", ["name"] = S(t, "name"),
-                    ["slug"] = Slug(S(t, "name")), ["taxonomy"] = tax, ["parent"] = L(t, "parent"), ["meta"] = new JsonArray(),
+                    ["parent"] = L(t, "parent"), ["meta"] = new JsonArray(),
                     ["featured_image_urls"] = Images(tax + "-" + L(t, "id")),
                 }).ToList();
             return PagedJson(c, all, paging.Value.per, paging.Value.page);
@@ -161,7 +154,7 @@ namespace Server
                         {
                             string salt = Hex(RandomNumberGenerator.GetBytes(16));
                             user["id"] = users.Max(u => L(u, "id")) + 1; user["user_login"] = login; user["display_name"] = login.Split('@')[0];
-                            user["salt"] = salt; user["hash"] = Hex(Hash(password, salt)); user["platform"] = F("platform");
+                            user["salt"] = salt; user["hash"] = Hex(Hash(password, salt));
                             users.Add(user);
                         }
                     }

@@ -151,7 +151,6 @@ namespace VimeoDotNet.Models
     public class Size
     {
         [JsonProperty("width")] public int Width { get; set; }
-        [JsonProperty("height")] public int Height { get; set; }
         [JsonProperty("link")] public string Link { get; set; }
     }
 }
@@ -160,16 +159,12 @@ namespace VimeoDotNet.Parameters
 {
     public enum GetAlbumsSortOption
     {
-        Date,
-        Alphabetical,
-        Videos,
-        Duration
+        Alphabetical
     }
 
     public enum GetAlbumsSortDirectionOption
     {
-        Asc,
-        Desc
+        Asc
     }
 
     public class GetAlbumsParameters

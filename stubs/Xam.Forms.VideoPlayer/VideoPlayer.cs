@@ -24,12 +24,6 @@ namespace Xam.Forms.VideoPlayer
     {
         public class PlayErrorEventArgs : EventArgs
         {
-            public PlayErrorEventArgs(string message)
-            {
-                Message = message;
-            }
-
-            public string Message { get; }
         }
 
         public static readonly BindableProperty SourceProperty =
