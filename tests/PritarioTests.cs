@@ -122,8 +122,8 @@ namespace Tests
         [Fact]
         public void ContentScoreIsZeroForNoAndOtherwiseTheLengthWithoutSpaces()
         {
-            Assert.Equal(new[] { 0, 0, 1, 2, 3, 5, -1, -1 },
-                new[] { "No", " none. ", "*", "* *", "\t*\n**", "Light", "  ", null }.Select(Pritario.Pritario.ContentScore));
+            Assert.Equal(new[] { 0, 0, 7, 1, 2, 3, 5, -1, -1 },
+                new[] { "No", " no. ", "Nonstop", "*", "* *", "\t*\n**", "Light", "  ", null }.Select(Pritario.Pritario.ContentScore));
         }
 
         [Fact]

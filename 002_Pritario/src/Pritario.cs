@@ -213,7 +213,7 @@ namespace Pritario {
 
 		// Returns true if the content column only says, "No"
 		public static bool NoContent (string content) {
-			return content.ToLower ().StartsWith (NONE.ToLower ());
+			return System.Text.RegularExpressions.Regex.IsMatch (content, "^" + NONE + "\\W*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 		}
 
 		// Get a score for how much content is in a category
