@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -154,10 +155,47 @@ namespace Tests
             var user = await auth.Login("parent@example.com", "lantern-42");
             Assert.Equal("Pat Parent", user.Title);
             Assert.Equal(user.Token, (await auth.Authenticate() as WordpressUser).Token);
+            await Assert.ThrowsAnyAsync<Exception>(() => WordpressAuth.SaveLogin("<html>Busy</html>"));
+            Assert.Equal("Pat Parent", (await auth.IsLoggedIn()).Title);
 
             await WordpressAuth.SaveLogin("{\"id\":11,\"user_login\":\"parent@example.com\",\"cookie\":\"forged\"}");
             Assert.Null(await auth.Authenticate());
             Assert.Null(await auth.IsLoggedIn());
+        }
+
+        /// <summary>A login check that answers last the first time it is asked.</summary>
+        class FirstCheckLast : WordpressAuth
+        {
+            int checks;
+
+            public FirstCheckLast(Wordpress site) : base(site)
+            {
+            }
+
+            public override async Task<NordaLix.Api.User> IsLoggedIn()
+            {
+                await Task.Delay(checks++ == 0 ? 300 : 0);
+                return await base.IsLoggedIn();
+            }
+        }
+
+        [Fact]
+        public async Task TabsBehindALoginStayTheMainPageWhicheverLoginCheckEndsLast()
+        {
+            var app = Host.Phone("Android");
+            var site = new Wordpress(Host.Server.Url, "kidscorner-demo-key");
+            await new WordpressAuth(site).Login("parent@example.com", "lantern-42");
+            (NordaLix.NordaLix.App, NordaLix.NordaLix.Auth) = (app, new FirstCheckLast(site));
+            try
+            {
+                var tabs = NordaLix.NordaLix.Tabs(new List<NordaLix.Api.Item> { new NordaLix.Api.StaticItem { Title = "Movies" }, new NordaLix.Api.StaticItem { Title = "New" } });
+                await Task.Delay(600);
+                Assert.Same(tabs.Page, app.MainPage);
+            }
+            finally
+            {
+                (NordaLix.NordaLix.App, NordaLix.NordaLix.Auth) = (null, null);
+            }
         }
     }
 }

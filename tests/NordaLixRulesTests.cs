@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using NordaLix.Api.iTunes;
+using NordaLix.Api.Vimeo;
 using NordaLix.Api.Wordpress;
+using NordaLix.UI.Theme;
 using NordaLix.Utils;
 using NordaLix.Xamarin;
 using Platform;
@@ -77,6 +80,7 @@ namespace Tests
             Settings.Set(Settings.CacheKey("broken"), "not json");
             Assert.Null(Settings.GetCache("broken"));
             Assert.Null(Settings.GetString(Settings.CacheKey("broken")));
+            Assert.Equal("none", Settings.GetCache("missing", "none"));
         }
 
         [Fact]
@@ -123,8 +127,8 @@ namespace Tests
             model.RefreshCommand.Execute(null);
             Assert.True(model.IsBusy);
             Assert.Empty(model.Items);
-            Thread.Sleep(5500);
-            screen.Execute("show");
+            for (var until = DateTime.Now.AddSeconds(15); model.IsBusy && DateTime.Now < until; screen.Execute("show"))
+                Thread.Sleep(500);
             Assert.False(model.IsBusy);
             Assert.Equal(100, model.Items.Count);
             Assert.Equal(DateTime.Now.ToString("F").Substring(0, 10), model.Items[0].Substring(0, 10));
@@ -149,11 +153,81 @@ namespace Tests
             Assert.Equal("No route was found matching the URL and request method.", (await Assert.ThrowsAsync<Exception>(() => Wordpress.Request(site.Wpv2 + "pages"))).Message);
             Assert.Equal("The API key is not valid for this site.", (await Assert.ThrowsAsync<Exception>(() => Wordpress.Api(site, "login", new Dictionary<string, string>()))).Message);
             Assert.Equal("Invalid Http Method", (await Assert.ThrowsAsync<Exception>(() => Wordpress.Request(site.Wpv2 + "posts", null, "PATCH"))).Message);
+            Assert.Equal("false", await Wordpress.Api(new Wordpress(Host.Server.Url, "kidscorner-demo-key"), "user_exists"));
+            Assert.Null(JsonUtils.GetString(JObject.Parse("{\"message\": null}"), Wordpress.MESSAGE));
             var posts = new WordpressPosts(site, "");
             await posts.LoadData();
             Assert.Equal(6, posts.Children.Count);
             Assert.Empty(await posts.GetNextChildren());
             Assert.Equal(WordpressItemList.NOMORE, posts.Page);
+        }
+
+        [Fact]
+        public async Task VimeoListsAskAgainForAFailedPageAndStartOverOnReloadAndCellsShareAThumbnailLoad()
+        {
+            string url = Vimeo.API_URL;
+            int perPage = Vimeo.PerPage;
+            async Task<string[]> Next(NordaLix.Api.Item list)
+            {
+                try { return (await list.GetNextChildren()).Select(c => c.Title).ToArray(); }
+                catch (Exception) { return new string[0]; }
+            }
+            try
+            {
+                Vimeo.AccessToken = "geartube-demo-token";
+                Vimeo.PerPage = 2;
+                foreach (var (list, second) in new (NordaLix.Api.Item, string)[] { (new VimeoAlbumList(), "Behind the Scenes"), (new VimeoProjectList(), "Season One") })
+                {
+                    Vimeo.API_URL = Host.Server.Url + "/vimeo";
+                    await list.LoadData();
+                    Vimeo.API_URL = "http://127.0.0.1:1";
+                    Assert.Empty(await Next(list));
+                    Vimeo.API_URL = Host.Server.Url + "/vimeo";
+                    Assert.Equal(new[] { second }, await Next(list));
+                    list.Clear();
+                    await list.LoadData();
+                    Assert.Equal(new[] { second }, await Next(list));
+                }
+                string icon = "vimeo://project?id=8200401";
+                var icons = await Task.WhenAll(NordaLix.NordaLix.LoadImage(icon), NordaLix.NordaLix.LoadImage(icon));
+                Assert.Equal(new[] { Host.Server.Url + "/img/vimeo/v612000112-640x360.jpg" }, icons.Distinct());
+            }
+            finally
+            {
+                (Vimeo.API_URL, Vimeo.PerPage) = (url, perPage);
+            }
+        }
+
+        [Fact]
+        public void PageHeaderShowsTheOwnerFromTheOwnerLevelAVideoTakesItsFixedHeightAndSwipeViewsShowTheirViews()
+        {
+            var video = new NordaLix.Api.StaticItem { Title = "Truing", IsSingle = true, Owner = new NordaLix.Api.StaticItem { Title = "Gear Garage" } };
+            IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+            var header = new NordaLix.UI.SimpleHeaderRenderer().GetContentView(video, null, null, new LightTheme { PageBody = Design.OWNER });
+            Assert.Equal("Gear Garage", All(header).OfType<Label>().Last().Text);
+            var frame = new NordaLix.UI.VideoComponent(null, NordaLix.NordaLix.Design) { Width = 0, Height = 200 }.CreateView();
+            Assert.Equal((200.0, -1.0), (frame.HeightRequest, frame.WidthRequest));
+            var views = new List<View> { new Label { Text = "poster" } };
+            var swipe = new NordaLix.SwipeView(views);
+            Assert.Same(views[0], ((DataTemplateSelector)swipe.ItemTemplate).SelectTemplate(views[0], swipe).CreateContent());
+        }
+
+        [Fact]
+        public void TableKeepsItsRefreshWrapperAndWebViewItsScrollLockWhenSetAgain()
+        {
+            var table = new AdvancedTableView { PullToRefresh = true };
+            table.PullToRefresh = true;
+            Assert.Same(table, ((Refractored.XamForms.PullToRefresh.PullToRefreshLayout)table.MainView).Content);
+
+            var web = new AdvancedWebView { AllowScroll = false };
+            var renderer = new AdvancedWebViewRenderer(Phone.Activity);
+            renderer.SetElement(web);
+            web.BackgroundColor = Color.Red;
+            int Handlers() => (typeof(Android.Views.View).GetField("Touch", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(renderer.Control) as Delegate)?.GetInvocationList().Length ?? 0;
+            Assert.Equal(1, Handlers());
+            web.AllowScroll = true;
+            web.BackgroundColor = Color.Blue;
+            Assert.Equal(0, Handlers());
         }
 
         [Fact]

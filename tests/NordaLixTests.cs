@@ -178,7 +178,7 @@ namespace Tests
                 "tap menu", "tap Reviews", "search review", "tap How We", "tap all movie reviews");
             Assert.Contains("== Notes ==\n  table:\n    cell:\n      label: Note: Workshop rules\n    cell:\n", s[2]);
             Assert.EndsWith("< == Workshop rules ==\n  label: Wear gloves. Tidy up.\n", s[3]);
-            Assert.EndsWith("< == About ==\n  web: html (128 chars)\n", s[5]);
+            Assert.EndsWith("< == About ==\n  web: html (129 chars)\n", s[5]);
             string error = "No route was found matching the URL and request method.";
             Assert.EndsWith("== Pages ==\n  tappable:\n    label: " + error + "\n      Tap To Retry\n", s[7]);
             Assert.StartsWith(error + "\n", s[8]);

@@ -404,7 +404,7 @@ namespace NordaLix
                     if (ImageLoaders.ContainsKey(api))
                     {
                         String cache = await ImageLoaders[api].LoadImage(url);
-                        CachedImages.Add(url, cache);
+                        CachedImages[url] = cache;
                         return cache;
                     }
                 }
@@ -430,6 +430,9 @@ namespace NordaLix
                 if (Auth != null)
                 {
                     Api.User user = await Auth.IsLoggedIn();
+
+                    // A later Start (the tabs around this navigator) has taken over.
+                    if (parent != Parent) return;
 
                     User = user;
 
@@ -800,7 +803,7 @@ namespace NordaLix
         {
             Console.WriteLine(item.GetType());
             return new DataTemplate(() =>
-            { return new ViewCell { View = (View) item }; });
+            { return (View) item; });
         }
     }
 

@@ -9,7 +9,7 @@ namespace NordaLix.UI
     /// </summary>
     public class HtmlRenderer : PageRenderer
     {
-        public string Style { get; set; } = "* { font-style: sans-serif; }";
+        public string Style { get; set; } = "* { font-family: sans-serif; }";
 
         public override long CanRender(Item item, long index)
         {

@@ -268,15 +268,12 @@ namespace NordaLix.UI
         }
         if (NordaLix.HasSubscriptions())
         {
-          // Signup calls Start itself on success, and Start runs again here, so Close and
-          // NordaLix.Start are called twice.
-          bool OK = await Signup(Plan);
-          if (OK) await Start();
+          // Signup calls Start itself on success.
+          await Signup(Plan);
         }
         else
         {
-          bool OK = await Signup();
-          if (OK) await Start();
+          await Signup();
         }
       }
     }

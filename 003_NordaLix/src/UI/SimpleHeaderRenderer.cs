@@ -151,9 +151,9 @@ namespace NordaLix.UI
                 var stack = new StackLayout();
                 stack.Children.Add(txt);
 
-                // Relies on the PageBody levels being ordered, so a level above OWNER also shows
-                // the owner.
-                if (design.PageBody > OWNER)
+                // Relies on the PageBody levels being ordered, so OWNER and the levels above it
+                // show the owner.
+                if (design.PageBody >= OWNER)
                 {
                     if (item.Owner != null && !StringUtils.Blank(item.Owner.Title))
                     {

@@ -130,9 +130,9 @@ namespace NordaLix.UI
                 aspect.AspectView.PercentageWidth = 100;
             }
             else if (Height > 0) {
-                // A positive Height is applied to the width requests.
-                aspect.WidthRequest = Height;
-                aspect.MinimumWidthRequest = Height;
+                // A positive Height is a fixed height.
+                aspect.HeightRequest = Height;
+                aspect.MinimumHeightRequest = Height;
                 aspect.AspectView.PercentageHeight = 100;
             }
             return aspect;

@@ -86,7 +86,7 @@ namespace NordaLix.Utils
             JToken value = json == null ? null : json.GetValue(key);
             return value == null || value.GetType() != typeof(JValue)
                 ? null
-                : ((JValue) value).Value.ToString();
+                : ((JValue) value).Value?.ToString();
         }
 
         public static long GetLong(JToken json, string key)

@@ -241,7 +241,7 @@ namespace NordaLix.Utils
             try
             {
                 // A missing entry gives a null string, so Parse throws and the catch removes the
-                // entry and returns null.
+                // entry and returns initial.
                 string json = GetString(settings);
                 JObject cached = JObject.Parse(json);
                 long past = JsonUtils.GetLong(cached, DATE);
@@ -257,7 +257,7 @@ namespace NordaLix.Utils
                 RemoveCache(key);
             }
 
-            return null;
+            return initial;
         }
 
         public static void RemoveCache(string key)

@@ -111,7 +111,7 @@ namespace NordaLix.Xamarin
                     RefreshLayout.SetBinding<RefreshNotifier>(PullToRefreshLayout.IsRefreshingProperty, vm => vm.IsBusy, BindingMode.OneWay);
                     RefreshLayout.SetBinding<RefreshNotifier>(PullToRefreshLayout.RefreshCommandProperty, vm => vm.RefreshCommand);
                 }
-                else
+                else if (!value)
                 {
                     RefreshLayout = null;
                 }

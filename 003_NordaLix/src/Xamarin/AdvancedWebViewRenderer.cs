@@ -67,6 +67,7 @@ namespace NordaLix.Xamarin
         protected void InvalidateScrollState()
         {
             var view = (this.Element as AdvancedWebView);
+            this.Control.Touch -= HandleScrollTouch;
             if (!view.AllowScroll)
             {
                 this.Control.VerticalScrollBarEnabled = false;

@@ -66,9 +66,10 @@ namespace NordaLix.Api.Vimeo
         {
             if (!LastPage)
             {
-                // The page number advances before the request, so Page 1 becomes 2 and page 2 is
-                // fetched.
-                List<Project> page = await GetPage(++Page);
+                // The page after Page is fetched, and Page advances only once it has arrived, so a
+                // failed request is asked for again.
+                List<Project> page = await GetPage(Page + 1);
+                Page++;
                 var children = GetChildren(page);
                 // The end is detected only by an empty result. A page whose projects are all
                 // rejected by Add also counts as the end.

@@ -69,9 +69,10 @@ namespace NordaLix.Api.Vimeo
             {
                 try
                 {
-                    // The page number advances before the request, so Page 1 becomes 2 and page 2
-                    // is fetched.
-                    List<VimeoDotNet.Models.Album> page = await GetPage(++Page);
+                    // The page after Page is fetched, and Page advances only once it has arrived, so
+                    // a failed request is asked for again.
+                    List<VimeoDotNet.Models.Album> page = await GetPage(Page + 1);
+                    Page++;
                     var children = GetChildren(page);
                     // A page on which Add rejects every album also ends paging.
                     LastPage = children.Count == 0;

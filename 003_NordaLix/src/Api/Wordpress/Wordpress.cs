@@ -159,7 +159,7 @@ namespace NordaLix.Api.Wordpress
 
         public static async Task<string> Api(Wordpress site, string call)
         {
-            return await Api(site, call, null, NetUtils.METHOD_GET);
+            return await Api(site, call, null, NetUtils.METHOD_POST);
         }
 
         public static async Task<string> Api(Wordpress site, string call, Dictionary<string, string> fields)

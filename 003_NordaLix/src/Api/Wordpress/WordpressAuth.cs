@@ -109,15 +109,15 @@ namespace NordaLix.Api.Wordpress
     }
 
     /// <summary>
-    /// The JSON is stored before it is parsed, so a response that is not an object is still saved
-    /// and fails again on every IsLoggedIn.
+    /// The JSON is parsed before it is stored, so a response that is not an object throws and is
+    /// not saved.
     /// </summary>
     public static async Task<User> SaveLogin(string user)
     {
 
-      await Settings.SetSecure(WORDPRESS_USER, user);
-
       JObject @object = (JObject)JsonConvert.DeserializeObject(user);
+
+      await Settings.SetSecure(WORDPRESS_USER, user);
 
       return new WordpressUser(@object);
     }

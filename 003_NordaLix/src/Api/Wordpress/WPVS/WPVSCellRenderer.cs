@@ -32,7 +32,7 @@ namespace NordaLix.Api.Wordpress.WPVS
     /// </summary>
     public override string GetBody(Item item, Design design)
     {
-      var sharedlayout = Design.OWNER;
+      var sharedlayout = (Summary == Design.FROMDESIGN) ? design.CellBody : Summary;
 
       if (item.Parent != null)
       {
