@@ -108,8 +108,8 @@ namespace Pritario {
 
 		// Affiliates
 		public static string COMMISSION_JUNCTION = "YOUR_CJ_PUBLISHER_ID";
-		public static string PERFORMANC_EHORIZON = "YOUR_PERFORMANCE_HORIZON_ID";
-		public static string AMAZON_AFFILAITE = "YOUR_AMAZON_AFFILIATE_TAG";
+		public static string PERFORMANCE_HORIZON = "YOUR_PERFORMANCE_HORIZON_ID";
+		public static string AMAZON_AFFILIATE = "YOUR_AMAZON_AFFILIATE_TAG";
 
 		// Our keys
 		public static string SOUNDCLOUD_KEY = "YOUR_SOUNDCLOUD_CLIENT_ID";
@@ -292,7 +292,7 @@ namespace Pritario {
 
 		// Adds an affiliate id to the end of an Amazon URL
 		public static string Amazon (string url) {
-			return NetUtils.AddParam (url, "tag", AMAZON_AFFILAITE);
+			return NetUtils.AddParam (url, "tag", AMAZON_AFFILIATE);
 		}
 
 	}

@@ -477,7 +477,7 @@ namespace Platform
                 return;
             }
             var args = new ScrolledEventArgs(0, table.Height);
-            var trigger = table.GetType().GetMethod("TriggerInifiniteScroll", new[] { typeof(object), typeof(ScrolledEventArgs) });
+            var trigger = table.GetType().GetMethod("TriggerInfiniteScroll", new[] { typeof(object), typeof(ScrolledEventArgs) });
             if (trigger != null)
             {
                 trigger.Invoke(table, new object[] { table, args });

@@ -10,7 +10,7 @@ namespace NordaLix.UI
     /// </summary>
     public class TableListRenderer : ListRenderer
     {
-        public int ShowSeperators { get; set; } = -1;
+        public int ShowSeparators { get; set; } = -1;
 
         public override View Render(Item item, Parent parent, Page page, Design design, long index)
         {
@@ -19,7 +19,7 @@ namespace NordaLix.UI
                 Item = item,
                 Page = page,
                 Parent = parent,
-                ShowSeperators = ShowSeperators
+                ShowSeparators = ShowSeparators
             };
 
             return tvc.View;

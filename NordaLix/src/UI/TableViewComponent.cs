@@ -29,7 +29,7 @@ namespace NordaLix.UI
         /// -1 means the Design's separator setting is used. Any other value is cast straight to
         /// SeparatorVisibility.
         /// </summary>
-        public int ShowSeperators { get; set; } = -1;
+        public int ShowSeparators { get; set; } = -1;
 
         public TableViewComponent(Renderer renderer, Design design) : base(renderer, design)
         {
@@ -127,7 +127,7 @@ namespace NordaLix.UI
                 AdvancedTableView table = new AdvancedTableView()
                 {
                     VerticalOptions = hasHeader ? LayoutOptions.EndAndExpand : LayoutOptions.FillAndExpand,
-                    SeparatorVisibility = ShowSeperators == -1 ? Design.SeparatorVisibility : (SeparatorVisibility)ShowSeperators,
+                    SeparatorVisibility = ShowSeparators == -1 ? Design.SeparatorVisibility : (SeparatorVisibility)ShowSeparators,
                     HideBlankHeaders = true,
                     PullToRefresh = !IsSearch && !(Item is StaticItem),
                     Intent = TableIntent.Settings,

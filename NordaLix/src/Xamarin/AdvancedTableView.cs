@@ -65,7 +65,7 @@ namespace NordaLix.Xamarin
 
 		}
 
-        public void TriggerInifiniteScroll(object sender, ScrolledEventArgs e) {
+        public void TriggerInfiniteScroll(object sender, ScrolledEventArgs e) {
             InfiniteScroll?.Invoke(this, e);
         }
 

@@ -21,7 +21,7 @@ namespace NordaLix.Xamarin
         public String Original;
 
         public bool AllowScroll { get; set; } = true;
-        public bool TransparentBackround { get; set; }
+        public bool TransparentBackground { get; set; }
 
 		public bool AllowHorizontalScroll { get; set; } = true;
 

@@ -30,7 +30,7 @@ namespace NordaLix.Xamarin
                 if (this.Control != null && Element != null && (Element).GetType() == typeof(AdvancedWebView))
                 {
                     InvalidateScrollState();
-                    TransparentBackround();
+                    TransparentBackground();
                 }
             }
             catch (Exception ex)
@@ -58,7 +58,7 @@ namespace NordaLix.Xamarin
             }
 		}
         
-		protected void TransparentBackround() {
+		protected void TransparentBackground() {
 		    // All four channels are zero, so alpha is zero and the background is fully
 		    // transparent.
 		    Control.SetBackgroundColor(new Android.Graphics.Color(0, 0, 0, 0));

@@ -122,10 +122,10 @@ namespace NordaLix.Api.GearTube
             latest.Title = LatestName;
             latest.Icon = "icons8_clock_8.png";
             Menu.AddChild(latest);
-            var subsriptions = new YouTubeSubscriptions(Channel);
-            subsriptions.Title = ChannelsName;
-            subsriptions.Icon = "icons8_tv.png";
-            Menu.AddChild(subsriptions);
+            var subscriptions = new YouTubeSubscriptions(Channel);
+            subscriptions.Title = ChannelsName;
+            subscriptions.Icon = "icons8_tv.png";
+            Menu.AddChild(subscriptions);
             var playlists = new YouTubeChannelPlaylists(Channel);
             playlists.Title = PlaylistsName;
             playlists.Icon = "icons8_bulleted_list.png";

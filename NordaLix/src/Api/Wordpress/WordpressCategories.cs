@@ -112,7 +112,7 @@ namespace NordaLix.Api.Wordpress
         {
             WordpressCategories root = GetSame(Wordpress.TOP);
             AddHierarchy(root, list);
-            WordpressItemList top = GetHierachy(root, int.Parse(Id));
+            WordpressItemList top = GetHierarchy(root, int.Parse(Id));
             if (RemoveEmpty) RemoveEmptyChildren(top);
             // Everything is already loaded, so further paging is stopped.
             Page = NOMORE;
@@ -173,7 +173,7 @@ namespace NordaLix.Api.Wordpress
             return top.Empty;
         }
 
-        public virtual WordpressItemList GetHierachy(Item item, int id)
+        public virtual WordpressItemList GetHierarchy(Item item, int id)
         {
             foreach (Item child in item.Children)
             {
@@ -187,7 +187,7 @@ namespace NordaLix.Api.Wordpress
             //Keep the structure intact
             foreach (WordpressItemList child in item.Children)
             {
-                Item trail = GetHierachy(child, id);
+                Item trail = GetHierarchy(child, id);
                 if (trail != null)
                 {
                     return (WordpressItemList)trail;
