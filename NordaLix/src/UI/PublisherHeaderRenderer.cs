@@ -38,7 +38,7 @@ namespace NordaLix.UI
                 BackgroundColor = Color.Transparent
             };
 
-            StackLayout wrapper2 = new StackLayout()
+            StackLayout content = new StackLayout()
             {
                 Orientation = StackOrientation.Vertical,
                 HorizontalOptions = LayoutOptions.Center,
@@ -46,7 +46,7 @@ namespace NordaLix.UI
                 BackgroundColor = Color.Transparent
             };
 
-            wrapper.Children.Add(wrapper2);
+            wrapper.Children.Add(content);
 
             if (!StringUtils.Blank(item.Body))
             {
@@ -60,7 +60,7 @@ namespace NordaLix.UI
                     Margin = new Thickness(10, 10, 10, 10)
                 };
 
-                wrapper2.Children.Add(body);
+                content.Children.Add(body);
             }
 
             if (item is AppPublisher)
@@ -89,7 +89,7 @@ namespace NordaLix.UI
                             VerticalOptions = LayoutOptions.Start,
                             Margin = new Thickness(0, Margin, Margin, Margin)
                         };
-                        wrapper2.Children.Add(buttonWrapper);
+                        content.Children.Add(buttonWrapper);
 
                         buttonWrapper.Children.Add(button);
                     }
@@ -113,7 +113,7 @@ namespace NordaLix.UI
                     Margin = new Thickness(5, 5, 5, 0)
                 };
 
-                wrapper2.Children.Add(excerpt);
+                content.Children.Add(excerpt);
             }
 
             return wrapper;

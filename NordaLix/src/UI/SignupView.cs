@@ -212,8 +212,8 @@ namespace NordaLix.UI
       {
         try
         {
-          var add = new System.Net.Mail.MailAddress(email);
-          return add.Address == email;
+          var address = new System.Net.Mail.MailAddress(email);
+          return address.Address == email;
         }
         catch
         {

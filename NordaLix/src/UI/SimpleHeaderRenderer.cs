@@ -164,13 +164,13 @@ namespace NordaLix.UI
                             Font = design.BodyFont,
                             FontFamily = design.BodyFontFamily
                         };
-                        var ownSetting = new TapGestureRecognizer();
+                        var ownerTap = new TapGestureRecognizer();
                         // Tapping the owner label opens the owner item through the parent.
-                        ownSetting.Tapped += (s, e) =>
+                        ownerTap.Tapped += (s, e) =>
                         {
                             parent.Open(item.Owner);
                         };
-                        own.GestureRecognizers.Add(ownSetting);
+                        own.GestureRecognizers.Add(ownerTap);
                         stack.Children.Add(own);
                     }
                 }

@@ -77,16 +77,16 @@ namespace NordaLix.UI
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand
                 };
-                var setting = new TapGestureRecognizer();
+                var tap = new TapGestureRecognizer();
                 // Reads Source when tapped, so a source set later is still the one played.
-                setting.Tapped += (s, e) =>
+                tap.Tapped += (s, e) =>
                 {
                     Navigation.PushModalAsync(new FullScreenVideo(this.Source)
                     {
                         BackgroundColor = Color.Black
                     });
                 };
-                Content.GestureRecognizers.Add(setting);
+                Content.GestureRecognizers.Add(tap);
             } else {
                 Video = new Xam.Forms.VideoPlayer.VideoPlayer()
                 {

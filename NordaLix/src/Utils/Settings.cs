@@ -111,9 +111,9 @@ namespace NordaLix.Utils
         /// <summary>
         /// JSON Array
         /// </summary>
-        public static void Set(string key, JArray hidden)
+        public static void Set(string key, JArray value)
         {
-            Set(key, JsonConvert.SerializeObject(hidden));
+            Set(key, JsonConvert.SerializeObject(value));
         }
 
         public static JArray GetArray(string key)
@@ -129,9 +129,9 @@ namespace NordaLix.Utils
                 value;
         }
 
-        public static void Set(string key, JObject hidden)
+        public static void Set(string key, JObject value)
         {
-            Set(key, JsonConvert.SerializeObject(hidden));
+            Set(key, JsonConvert.SerializeObject(value));
         }
 
         public static JObject GetObject(string key)
@@ -237,12 +237,12 @@ namespace NordaLix.Utils
         /// </summary>
         public static string GetCache(string key, string initial, long cache)
         {
-            string settings = CacheKey(key);
+            string cacheKey = CacheKey(key);
             try
             {
                 // A missing entry gives a null string, so Parse throws and the catch removes the
                 // entry and returns initial.
-                string json = GetString(settings);
+                string json = GetString(cacheKey);
                 JObject cached = JObject.Parse(json);
                 long past = JsonUtils.GetLong(cached, DATE);
                 string value = JsonUtils.GetString(cached, VALUE);
@@ -250,7 +250,7 @@ namespace NordaLix.Utils
                 if (now < past + cache)
                     return value;
                 else
-                    Remove(settings);
+                    Remove(cacheKey);
             }
             catch (Exception)
             {

@@ -102,8 +102,7 @@ namespace NordaLix.Api.Vimeo
         /// </returns>
         public async Task<List<Project>> GetPage(int page)
         {
-            List<Project> projects = await GetProjects(page);
-            return projects;
+            return await GetProjects(page);
         }
 
         /// <summary>
@@ -130,12 +129,12 @@ namespace NordaLix.Api.Vimeo
             List<Item> children = new List<Item>();
             if (projects != null)
             {
-                foreach (var video in projects)
+                foreach (var project in projects)
                 {
-                    if (Add(video))
+                    if (Add(project))
                     {
-                        var projectVideos = new VimeoProjectVideos(video.GetProjectId().ToString() ?? "");
-                        projectVideos.Title = video.Name;
+                        var projectVideos = new VimeoProjectVideos(project.GetProjectId().ToString() ?? "");
+                        projectVideos.Title = project.Name;
                         projectVideos.Parent = this;
                         projectVideos.Icon = Vimeo.VIMEO + "://" + Vimeo.PROJECT + "?id=" + projectVideos.Id;
                         projectVideos.Image = projectVideos.Icon;

@@ -108,8 +108,7 @@ namespace NordaLix.Api.Vimeo
         /// </returns>
         public async Task<List<VimeoDotNet.Models.Album>> GetPage(int page)
         {
-            List<VimeoDotNet.Models.Album> videos = await GetAlbums(page);
-            return videos;
+            return await GetAlbums(page);
         }
 
         /// <summary>
@@ -144,17 +143,17 @@ namespace NordaLix.Api.Vimeo
             List<Item> children = new List<Item>();
             if (albums != null)
             {
-                foreach (var video in albums)
+                foreach (var album in albums)
                 {
-                    if (Add(video))
+                    if (Add(album))
                     {
-                        var event_video = new VimeoAlbumVideos(video.GetAlbumId().ToString() ?? "");
-                        event_video.Title = video.Name;
-                        event_video.Body = video.Description;
-                        event_video.Parent = this;
-                        event_video.Icon = Vimeo.GetPhotoUrl(video.Pictures);
-                        event_video.Image = Vimeo.GetPhotoUrl(video.Pictures, 1280);
-                        children.Add(event_video);
+                        var albumVideos = new VimeoAlbumVideos(album.GetAlbumId().ToString() ?? "");
+                        albumVideos.Title = album.Name;
+                        albumVideos.Body = album.Description;
+                        albumVideos.Parent = this;
+                        albumVideos.Icon = Vimeo.GetPhotoUrl(album.Pictures);
+                        albumVideos.Image = Vimeo.GetPhotoUrl(album.Pictures, 1280);
+                        children.Add(albumVideos);
                     }
                 }
             }

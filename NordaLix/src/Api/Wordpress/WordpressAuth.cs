@@ -67,9 +67,9 @@ namespace NordaLix.Api.Wordpress
       else
       {
         // Throws if the stored text is not a JSON object.
-        JObject @object = (JObject)JsonConvert.DeserializeObject(json);
+        JObject data = (JObject)JsonConvert.DeserializeObject(json);
 
-        return new WordpressUser(@object);
+        return new WordpressUser(data);
       }
 
     }
@@ -102,9 +102,7 @@ namespace NordaLix.Api.Wordpress
       }
       else
       {
-        User user = await SaveLogin(json);
-
-        return user;
+        return await SaveLogin(json);
       }
     }
 
@@ -112,14 +110,14 @@ namespace NordaLix.Api.Wordpress
     /// The JSON is parsed before it is stored, so a response that is not an object throws and is
     /// not saved.
     /// </summary>
-    public static async Task<User> SaveLogin(string user)
+    public static async Task<User> SaveLogin(string json)
     {
 
-      JObject @object = (JObject)JsonConvert.DeserializeObject(user);
+      JObject data = (JObject)JsonConvert.DeserializeObject(json);
 
-      await Settings.SetSecure(WORDPRESS_USER, user);
+      await Settings.SetSecure(WORDPRESS_USER, json);
 
-      return new WordpressUser(@object);
+      return new WordpressUser(data);
     }
 
     public async override Task<User> Signup(string username, string password, InAppBillingPurchase purchase)
@@ -149,8 +147,7 @@ namespace NordaLix.Api.Wordpress
       }
       else
       {
-        User user = await SaveLogin(json);
-        return user;
+        return await SaveLogin(json);
       }
     }
     /// <summary>

@@ -111,8 +111,8 @@ namespace NordaLix.Api.Wordpress
       Query[Wordpress.PERPAGE] = PerPage;
       Query[Wordpress.PAGE] = page;
       string url = Site.Wpv2 + PostType + NetUtils.EncodeParams(Query);
-      string wordpress = await Wordpress.Request(url);
-      return wordpress != null ? (JArray)JsonConvert.DeserializeObject(wordpress) : new JArray();
+      string json = await Wordpress.Request(url);
+      return json != null ? (JArray)JsonConvert.DeserializeObject(json) : new JArray();
     }
   }
 }
