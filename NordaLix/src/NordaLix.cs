@@ -334,7 +334,7 @@ namespace NordaLix
 
         public static View Render(Api.Item item, Parent parent, Page page, Design design)
         {
-            return Render(item, parent, page, design, (Renderer) null);
+            return Render(item, parent, page, design, null);
         }
 
         public static View Render(Api.Item item, Parent parent, Page page, Design design, Renderer renderer)

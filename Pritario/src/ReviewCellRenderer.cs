@@ -42,7 +42,7 @@ namespace Pritario {
 				Url = item.Icon,
 				Width = ImageWidth,
 				AspectRatio = ImageAspect,
-				Corners = -1,
+				Corners = Design.FROMDESIGN,
 			};
 
 			var layout = 

@@ -37,7 +37,7 @@ namespace NordaLix.UI
                 Url = item.Icon,
                 Width = ImageWidth,
                 AspectRatio = ImageAspect,
-                Corners = (float)Corners
+                Corners = Corners
             };
 
             WrapComponent wrap = new WrapComponent(this, design) { Image = image, Body = text, Height = Height - design.CellMargin.Top - design.CellMargin.Bottom };

@@ -15,7 +15,7 @@ namespace NordaLix.UI
     {
         public virtual Aspect ImageFill { get; set; } = Aspect.AspectFill;
 
-        protected double imageaspect = 1.7777777777777777;
+        protected double imageaspect = 16.0 / 9;
 
         public virtual double ImageAspect {
             get { return this.imageaspect; }

@@ -28,8 +28,8 @@ namespace NordaLix.UI
             };
             stack.Children.Add(new Image {
                 Source = NordaLix.GetImage(item.Icon),
-                WidthRequest = (double)ImageSize,
-                HeightRequest = (double)ImageSize,
+                WidthRequest = ImageSize,
+                HeightRequest = ImageSize,
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,
             });

@@ -94,11 +94,11 @@ namespace NordaLix.UI
         {
             if (item.IsSingle && item.HasRaw) {
                 if (item is YouTubeVideo || item is VimeoVideo) {
-                    // 1.7777777777777777 is 16:9, so a full width of 360 gives a height of about
+                    // At 16:9 a full width of 360 gives a height of about
                     // 202.5. Width 0 means fill the available width.
                     Video = new VideoComponent(this, design)
                     {
-                        AspectRatio = 1.7777777777777777,
+                        AspectRatio = 16.0 / 9,
                         Width = 0,
                         Thumbnail = item.Image,
                         Navigation = parent.Navigation
@@ -119,7 +119,7 @@ namespace NordaLix.UI
                 var img = new ImageComponent(this, design)
                 {
                     Url = item.Image,
-                    AspectRatio = 1.7777777777777777,
+                    AspectRatio = 16.0 / 9,
                     Width = 0,
                     Corners = 0
                 };

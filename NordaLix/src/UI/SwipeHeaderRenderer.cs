@@ -32,7 +32,7 @@ namespace NordaLix.UI
             {
                 // Each view is fixed at 16:9 and stacked vertically.
                 var aspect = new AspectView(view) {
-                    AspectRatio = 1.7777777777777777
+                    AspectRatio = 16.0 / 9
                 };
                 stack.Children.Add(aspect.View);
             }

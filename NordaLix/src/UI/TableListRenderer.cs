@@ -6,11 +6,11 @@ namespace NordaLix.UI
 {
     /// <summary>
     /// Renders an item as a TableViewComponent list. The separator setting is passed on unchanged,
-    /// and -1 means use the design default.
+    /// and FROMDESIGN means use the design default.
     /// </summary>
     public class TableListRenderer : ListRenderer
     {
-        public int ShowSeparators { get; set; } = -1;
+        public int ShowSeparators { get; set; } = Design.FROMDESIGN;
 
         public override View Render(Item item, Parent parent, Page page, Design design, long index)
         {

@@ -26,10 +26,10 @@ namespace NordaLix.UI
         public EventHandler OnClick { get; set; }
         public bool IsSearch { get { return Item.IsSearch; } }
         /// <summary>
-        /// -1 means the Design's separator setting is used. Any other value is cast straight to
+        /// FROMDESIGN means the Design's separator setting is used. Any other value is cast straight to
         /// SeparatorVisibility.
         /// </summary>
-        public int ShowSeparators { get; set; } = -1;
+        public int ShowSeparators { get; set; } = Design.FROMDESIGN;
 
         public TableViewComponent(Renderer renderer, Design design) : base(renderer, design)
         {
@@ -127,7 +127,7 @@ namespace NordaLix.UI
                 AdvancedTableView table = new AdvancedTableView()
                 {
                     VerticalOptions = hasHeader ? LayoutOptions.EndAndExpand : LayoutOptions.FillAndExpand,
-                    SeparatorVisibility = ShowSeparators == -1 ? Design.SeparatorVisibility : (SeparatorVisibility)ShowSeparators,
+                    SeparatorVisibility = ShowSeparators == Design.FROMDESIGN ? Design.SeparatorVisibility : (SeparatorVisibility)ShowSeparators,
                     HideBlankHeaders = true,
                     PullToRefresh = !IsSearch && !(Item is StaticItem),
                     Intent = TableIntent.Settings,

@@ -166,7 +166,7 @@ namespace NordaLix.Utils
         {
             return json is JObject ? ToDictionary((JObject) json) :
                 json is JArray ? ToList((JArray) json) :
-                json is JValue ? (object) ((JValue) json).Value : null;
+                json is JValue ? ((JValue) json).Value : null;
         }
 
         public static HashMap<string, object> ToDictionary(JObject json)

@@ -30,7 +30,7 @@ namespace NordaLix.Utils
         public static bool IsLarge(object o)
         {
             return o.GetType() == typeof(ulong) &&
-                   ((ulong) o).CompareTo(0x7FFFFFFFFFFFFFFF) == +1;
+                   ((ulong) o).CompareTo(long.MaxValue) == +1;
         }
 
         /// <summary>

@@ -96,8 +96,6 @@ namespace NordaLix.Xamarin
                 if (value && RefreshLayout == null)
                 {
                     // The wrapper takes this table as its Content and copies its layout options.
-                    var content = new ContentView();
-
                     RefreshLayout = new PullToRefreshLayout
                     {
                         VerticalOptions = this.VerticalOptions,

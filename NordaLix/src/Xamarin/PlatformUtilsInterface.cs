@@ -168,7 +168,7 @@ namespace NordaLix.Xamarin
 		public static String OnPlatform(String android, String windows, String mac, String ios)
 		{
 			// The same object passed in is returned, so the cast back to String always holds.
-			return (String)OnPlatform((Object)android, windows, mac, ios, ios);
+			return (String)OnPlatform(android, windows, mac, ios, ios);
 		}
 
 		/// <summary>

@@ -111,8 +111,8 @@ namespace NordaLix.Api.GearTube
             NordaLix.AddCellRenderer(new FeaturedCellRenderer(featured));
             // Hard cast: it throws if the registered renderer is of another type.
             IconCellRenderer renderer = (IconCellRenderer)NordaLix.GetCellRenderer(typeof(IconCellRenderer));
-            // 16 / 9 = 1.7777…, a widescreen image shape.
-            renderer.ImageAspect = 1.7777777777777777;
+            // A widescreen image shape.
+            renderer.ImageAspect = 16.0 / 9;
             // Menu order is featured, latest, channels, playlists, extras, search when enabled,
             // and "More..." last.
             Menu = new MasterItem(Title);

@@ -7,6 +7,7 @@ using NordaLix.UI.Theme;
 using NordaLix.UI;
 using NordaLix.Utils;
 using Xamarin.Forms;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Net.Http.Headers;
@@ -227,10 +228,9 @@ namespace NordaLix.Api.Wordpress
     
             // Only status 200 counts as success. Every other code, 201 and 204 included, goes
             // through the error handling below.
-            if ((int)response.StatusCode == 200)
+            if (response.StatusCode == HttpStatusCode.OK)
             {
-                string resultContent = await response.Content.ReadAsStringAsync();
-                return resultContent;
+                return await response.Content.ReadAsStringAsync();
             }
 
             string errorContent = await response.Content.ReadAsStringAsync();

@@ -90,10 +90,6 @@ namespace NordaLix.Api.Wordpress
             {
                 foreach (JObject row in list)
                 {
-                    // count and id are computed but not used here. GetItem reads them again.
-                    long count = JsonUtils.GetLong(row, Wordpress.COUNT);
-                    string id = JsonUtils.GetLong(row, Wordpress.ID) + "";
-
                     WordpressItemList item = GetItem(row);
                     item.Parent = this;
                     items.Add(item);
@@ -225,7 +221,6 @@ namespace NordaLix.Api.Wordpress
                             c.Page = NOMORE;
                             c.DataLoaded = true;
                             c.LoadAll = true;
-                            c.Page = NOMORE;
                         }
 
                         parent.AddChild(current);
