@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using VimeoDotNet.Enums;
 using VimeoDotNet.Models;
 using VimeoDotNet.Parameters;
 
@@ -155,7 +156,7 @@ namespace VimeoDotNet.Models
     }
 }
 
-namespace VimeoDotNet.Parameters
+namespace VimeoDotNet.Enums
 {
     public enum GetAlbumsSortOption
     {
@@ -166,7 +167,10 @@ namespace VimeoDotNet.Parameters
     {
         Asc
     }
+}
 
+namespace VimeoDotNet.Parameters
+{
     public class GetAlbumsParameters
     {
         public int? Page { get; set; }
@@ -175,8 +179,3 @@ namespace VimeoDotNet.Parameters
         public GetAlbumsSortDirectionOption? Direction { get; set; }
     }
 }
-
-// NordaLix's files name these namespaces in using lines; a namespace exists only with a type in it.
-namespace VimeoDotNet.Authorization { internal class Namespace { } }
-namespace VimeoDotNet.Net { internal class Namespace { } }
-namespace VimeoDotNet.Enums { internal class Namespace { } }
