@@ -57,7 +57,7 @@ namespace NordaLix
 
         public static Api.User User = null;
 
-        public static Dictionary<String, System.Reflection.Assembly> Assemblies { get; set; } = new Dictionary<string, Assembly>();
+        public static Dictionary<String, Assembly> Assemblies { get; set; } = new Dictionary<string, Assembly>();
 
         private static Dictionary<Type, Renderer> SpecificPageRenderers = new Dictionary<Type, Renderer>();
         private static List<Renderer> PageRenderers = new List<Renderer>
@@ -87,7 +87,7 @@ namespace NordaLix
             Assemblies.Add(NAME, Assembly.GetExecutingAssembly());
         }
 
-        public static void Init(Application app, System.Reflection.Assembly main, Design theme)
+        public static void Init(Application app, Assembly main, Design theme)
         {
             Design = theme;
             Init(app, main);

@@ -275,13 +275,13 @@ namespace Pritario {
 			return !IsReview (post) && !IsTop10 (post);
 		}
 
-		public static bool Acceptable (Wordpress post) {
-			return Acceptable (post.Meta);
+		public static bool Acceptable (Wordpress site) {
+			return Acceptable (site.Meta);
 		}
 
 		public static bool Acceptable (HashMap<string, object> meta) {
-			string Acceptability = (string)meta.Get (ACCEPTABILITY);
-			return Acceptability != "-4" && Acceptability != "-3";
+			string acceptability = (string)meta.Get (ACCEPTABILITY);
+			return acceptability != "-4" && acceptability != "-3";
 		}
 			
 		// Return CJ affiliate link given url. You need to have CJ in your host whitelist and to

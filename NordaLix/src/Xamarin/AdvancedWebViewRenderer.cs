@@ -27,7 +27,7 @@ namespace NordaLix.Xamarin
             {
                 // This is an exact type match, so subclasses of AdvancedWebView are not styled
                 // here. Any exception is logged and not rethrown.
-                if (this.Control != null && Element != null && (Element).GetType() == typeof(AdvancedWebView))
+                if (this.Control != null && Element != null && Element.GetType() == typeof(AdvancedWebView))
                 {
                     InvalidateScrollState();
                     TransparentBackground();

@@ -40,7 +40,7 @@ namespace NordaLix.Xamarin
             }
         }
 
-        async System.Threading.Tasks.Task ExecuteRefreshCommand()
+        async Task ExecuteRefreshCommand()
         {
             // Pulls during a running refresh are ignored.
             if (IsBusy)

@@ -143,10 +143,10 @@ namespace NordaLix.Api.GearTube
                 Menu.AddChild(search);
             }
 
-            var organizations = new Api.iTunes.OblaVelPublisher();
-            organizations.Title = "More...";
-            organizations.Icon = "icons8_more.png";
-            Menu.AddChild(organizations);
+            var publisher = new Api.iTunes.OblaVelPublisher();
+            publisher.Title = "More...";
+            publisher.Icon = "icons8_more.png";
+            Menu.AddChild(publisher);
             if (Drawer)
             {
                 return NordaLix.Drawer(Menu).Page;

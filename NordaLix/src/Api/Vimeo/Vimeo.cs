@@ -60,7 +60,7 @@ namespace NordaLix.Api.Vimeo
         /// </summary>
         /// <returns>
         /// Returns items that have been dynamically added</returns>
-        public async override System.Threading.Tasks.Task<System.Collections.Generic.List<Item>> GetNextChildrenImplementation()
+        public async override Task<List<Item>> GetNextChildrenImplementation()
         {
             if (!LastPage)
             {
@@ -74,7 +74,7 @@ namespace NordaLix.Api.Vimeo
                 LastPage = children.Count == 0;
                 return children;
             }
-            return new System.Collections.Generic.List<Item>();
+            return new List<Item>();
         }
 
 
@@ -84,7 +84,7 @@ namespace NordaLix.Api.Vimeo
         /// <returns>
         /// True or False
         /// </returns>
-        public async override System.Threading.Tasks.Task<bool> LoadDataImplementation()
+        public async override Task<bool> LoadDataImplementation()
         {
             LastPage = false;
             Page = 1;

@@ -61,7 +61,7 @@ namespace NordaLix.Api.Vimeo
         /// </summary>
         /// <returns>
         /// Returns items that have been dynamically added</returns>
-        public async override System.Threading.Tasks.Task<System.Collections.Generic.List<Item>> GetNextChildrenImplementation()
+        public async override Task<List<Item>> GetNextChildrenImplementation()
         {
             if (!LastPage)
             {
@@ -80,7 +80,7 @@ namespace NordaLix.Api.Vimeo
                 {
                 }
             }
-            return new System.Collections.Generic.List<Item>();
+            return new List<Item>();
         }
 
 
@@ -90,7 +90,7 @@ namespace NordaLix.Api.Vimeo
         /// <returns>
         /// True or False
         /// </returns>
-        public async override System.Threading.Tasks.Task<bool> LoadDataImplementation()
+        public async override Task<bool> LoadDataImplementation()
         {
             LastPage = false;
             Page = 1;
